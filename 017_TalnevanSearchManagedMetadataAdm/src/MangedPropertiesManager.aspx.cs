@@ -12,7 +12,6 @@ using Talnevan.Search.Managed.Metadata.Dom;
 using Talnevan.Search.Utility;
 using System.Xml.Schema;
 using System.Data.SqlClient;
-using Talnevan.Search.Managed.Metadata.Dom.Schemas;
 using System.Collections.Generic;
 using Microsoft.SharePoint.ApplicationPages;
 using Microsoft.SharePoint.Utilities;

@@ -12,7 +12,6 @@ using Talnevan.Search.Managed.Metadata.Dom;
 using Talnevan.Search.Managed.Metadata.Dom.Events;
 using System.Xml.Schema;
 using System.Data.SqlClient;
-using Talnevan.Search.Managed.Metadata.Dom.Schemas;
 using Microsoft.SharePoint.Utilities;
 #endregion
 namespace Talnevan.Search.Managed.Metadata.AdminPage

@@ -14,7 +14,6 @@ using Talnevan.Search.Managed.Metadata.Dom;
 using Talnevan.Search.Managed.Metadata.Dom.Events;
 using System.Xml.Schema;
 using System.Data.SqlClient;
-using Talnevan.Search.Managed.Metadata.Dom.Schemas;
 using Talnevan.Search.Utility;
 #endregion
 namespace Talnevan.Search.Managed.Metadata.AdminPage

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Web;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Talnevan.Tests
+{
+    /// <summary>A fresh copy of the tests' farm in a folder of its own, named to the stand-in by
+    /// SP_FARM_FILE and SP_HIVE, with a web request for SPContext when one is asked for.</summary>
+    public sealed class FarmFile : IDisposable
+    {
+        public readonly string Folder;
+        public readonly string Path;
+
+        public FarmFile(string pListQuery = null)
+        {
+            Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(System.IO.Path.Combine(Folder, "site"));
+            Path = System.IO.Path.Combine(Folder, "farm.xml");
+            string source = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "farm.xml");
+            File.WriteAllText(Path, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/", Folder + "/"));
+            Environment.SetEnvironmentVariable("SP_FARM_FILE", Path);
+            Environment.SetEnvironmentVariable("SP_HIVE", Folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(Folder, "appdata"));
+            HttpContext.Current = pListQuery == null ? null
+                : new HttpContext(new HttpRequest("default.aspx", "http://127.0.0.1:8080/default.aspx", pListQuery), new HttpResponse(new StringWriter()));
+        }
+
+        public string Text { get { return File.ReadAllText(Path); } }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+            Directory.Delete(Folder, true);
+        }
+    }
+}
