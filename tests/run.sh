@@ -4,6 +4,13 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Talnevan.Tests.csproj -nologo -v q
+# The site, on its own port over the tests' farm, for the tests that go through pages.
+export PORT=${TEST_PORT:-8091} SITE=$PWD/bin/site
+export SP_FARM_FILE=$SITE/farm.xml TEST_SITE_URL=http://127.0.0.1:$PORT TEST_SITE_FARM=$SITE/farm.xml
+mkdir -p "$SITE"
+sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#HIVE/site#$SITE#" data/farm.xml > "$SP_FARM_FILE"
+bash ../stubs/site/start.sh >/dev/null
+trap 'bash ../stubs/site/stop.sh' EXIT
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
 out=$(mktemp)
 status=0

@@ -14,6 +14,8 @@ namespace Microsoft.SharePoint
         private static readonly object sLock = new object();
         private static XDocument sDoc;
         private static DateTime sStamp;
+        private static long sLength;
+        private static string sPath;
 
         internal static string FilePath
         {
@@ -34,10 +36,13 @@ namespace Microsoft.SharePoint
                 {
                     string path = FilePath;
                     DateTime stamp = File.GetLastWriteTimeUtc(path);
-                    if (sDoc == null || stamp != sStamp || sDoc.BaseUri != path)
+                    long length = new FileInfo(path).Length;
+                    if (sDoc == null || stamp != sStamp || length != sLength || sPath != path)
                     {
-                        sDoc = XDocument.Load(path, LoadOptions.SetBaseUri);
+                        sDoc = XDocument.Load(path);
+                        sPath = path;
                         sStamp = stamp;
+                        sLength = length;
                     }
                     return sDoc.Root;
                 }
@@ -50,6 +55,7 @@ namespace Microsoft.SharePoint
             {
                 sDoc.Save(FilePath);
                 sStamp = File.GetLastWriteTimeUtc(FilePath);
+                sLength = new FileInfo(FilePath).Length;
             }
         }
 

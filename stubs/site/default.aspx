@@ -1,0 +1,21 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="Search" Namespace="Talnevan.Blog.Search.UI.WebParts" Assembly="Talnevan.Blog.Search.UI.WebParts" %>
+<%@ Register TagPrefix="Map" Namespace="Talnevan.Blog.VirtualEarth.WSP" Assembly="Talnevan.Blog.VirtualEarth.WSP" %>
+<%-- Stand-in for a SharePoint web part page holding the project's three web parts. --%>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Talnevan Blog</title></head>
+<body>
+<form id="form1" runat="server">
+  <asp:ScriptManager ID="ScriptManager1" runat="server" />
+  <h1><%= Microsoft.SharePoint.SPContext.Current.Web.Title %></h1>
+  <p><a href="?k=ventas">?k=ventas</a> | <a href="?k=mapas&amp;s=Blogs">?k=mapas&amp;s=Blogs</a> | <a href="_layouts/settings.aspx">Site settings</a></p>
+  <h2>Search results (keyword)</h2>
+  <Search:WebPartResultadoSearch ID="WebPartResultadoSearch" runat="server" />
+  <h2>Search results (SQL)</h2>
+  <Search:WebPartResultadoSearchSql ID="WebPartResultadoSearchSql" runat="server" />
+  <h2>Map</h2>
+  <Map:TalnevanBlogVirtualEarthWebPart ID="TalnevanBlogVirtualEarthWebPart" runat="server" NombreLista="Puntos" />
+</form>
+</body>
+</html>

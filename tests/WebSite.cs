@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Talnevan.Tests
+{
+    /// <summary>The site that tests/run.sh started (TEST_SITE_URL) over the tests' farm
+    /// (TEST_SITE_FARM), used as a browser would: GET a page, post its form back.</summary>
+    public sealed class WebSite
+    {
+        private static int sStamp;
+        private readonly CookieContainer mCookies = new CookieContainer();
+
+        public static string Url { get { return Environment.GetEnvironmentVariable("TEST_SITE_URL"); } }
+        public static string FarmPath { get { return Environment.GetEnvironmentVariable("TEST_SITE_FARM"); } }
+        public static string Folder { get { return Path.GetDirectoryName(FarmPath); } }
+
+        /// <summary>Puts a fresh copy of the tests' farm under the site.</summary>
+        public WebSite()
+        {
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "farm.xml");
+            File.WriteAllText(FarmPath, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/site", Folder));
+            File.SetLastWriteTimeUtc(FarmPath, DateTime.UtcNow.AddMinutes(++sStamp));
+        }
+
+        public string FarmText { get { return File.ReadAllText(FarmPath); } }
+
+        public string LastUrl { get; private set; }
+
+        public string Get(string pPath)
+        {
+            return Send((HttpWebRequest)WebRequest.Create(Url + pPath), null);
+        }
+
+        /// <summary>Posts the page's form back with its inputs (hidden ones included), changed by pFields.</summary>
+        public string Post(string pPath, string pHtml, IDictionary<string, string> pFields)
+        {
+            var data = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(pHtml, "<input[^>]*>"))
+            {
+                string type = Attr(m.Value, "type") ?? "text";
+                string name = Attr(m.Value, "name");
+                if (name == null || type == "submit" || type == "image" || ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked"))) continue;
+                data[name] = HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : string.Empty));
+            }
+            foreach (var f in pFields) data[f.Key] = f.Value;
+            var body = new StringBuilder();
+            foreach (var d in data) body.Append(body.Length == 0 ? "" : "&").Append(HttpUtility.UrlEncode(d.Key)).Append('=').Append(HttpUtility.UrlEncode(d.Value));
+            var request = (HttpWebRequest)WebRequest.Create(Url + pPath);
+            request.Method = "POST";
+            request.ContentType = "application/x-www-form-urlencoded";
+            return Send(request, Encoding.UTF8.GetBytes(body.ToString()));
+        }
+
+        private static string Attr(string pTag, string pName)
+        {
+            Match m = Regex.Match(pTag, "\\s" + pName + "=\"([^\"]*)\"");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        private string Send(HttpWebRequest pRequest, byte[] pBody)
+        {
+            pRequest.CookieContainer = mCookies;
+            if (pBody != null)
+                using (Stream s = pRequest.GetRequestStream()) s.Write(pBody, 0, pBody.Length);
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)pRequest.GetResponse(); }
+            catch (WebException ex) when (ex.Response != null) { response = (HttpWebResponse)ex.Response; }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                LastUrl = response.ResponseUri.PathAndQuery;
+                return reader.ReadToEnd();
+            }
+        }
+    }
+}
