@@ -33,6 +33,18 @@ namespace Microsoft.SharePoint.Administration
         }
 
         public SPPersistedObject Parent { get; private set; }
+
+        /// <summary>The object's element in the farm as the file holds it now, when another process
+        /// (the timer service, stsadm) rewrote the file since this object was read.</summary>
+        internal XElement Fresh
+        {
+            get
+            {
+                if (X.Document != null && X.Document != FarmStore.Root.Document)
+                    X = FarmStore.FindById(Id) ?? X;
+                return X;
+            }
+        }
         public virtual Guid Id { get { return FarmStore.GetId(X); } }
         public virtual string Name { get { return FarmStore.Get(X, "name"); } set { FarmStore.Set(X, "name", value); } }
         public virtual string DisplayName { get { return FarmStore.Get(X, "displayName", Name); } }
@@ -64,7 +76,7 @@ namespace Microsoft.SharePoint.Administration
 
         public virtual void Delete()
         {
-            X.Remove();
+            Fresh.Remove();
             FarmStore.Save();
         }
 
@@ -188,19 +200,19 @@ namespace Microsoft.SharePoint.Administration
     {
         internal SPSolution(XElement x) { X = x; }
 
-        public bool ContainsWebApplicationResource { get { return FarmStore.GetBool(X, "containsWebApplicationResource"); } }
-        public bool Deployed { get { return FarmStore.GetBool(X, "deployed"); } }
+        public bool ContainsWebApplicationResource { get { return FarmStore.GetBool(Fresh, "containsWebApplicationResource"); } }
+        public bool Deployed { get { return FarmStore.GetBool(Fresh, "deployed"); } }
 
         public SPSolutionOperationResult LastOperationResult
         {
-            get { return (SPSolutionOperationResult)Enum.Parse(typeof(SPSolutionOperationResult), FarmStore.Get(X, "lastOperationResult", "NoOperationPerformed")); }
+            get { return (SPSolutionOperationResult)Enum.Parse(typeof(SPSolutionOperationResult), FarmStore.Get(Fresh, "lastOperationResult", "NoOperationPerformed")); }
         }
 
         public Collection<SPWebApplication> DeployedWebApplications
         {
             get
             {
-                return new Collection<SPWebApplication>(X.Elements("DeployedTo")
+                return new Collection<SPWebApplication>(Fresh.Elements("DeployedTo")
                     .Select(d => FarmStore.FindById(new Guid(FarmStore.Get(d, "webApplication"))))
                     .Where(w => w != null).Select(w => new SPWebApplication(w)).ToList());
             }
@@ -225,7 +237,7 @@ namespace Microsoft.SharePoint.Administration
 
         private void ScheduleJob(string pAction, DateTime pTime, Collection<SPWebApplication> pApps)
         {
-            if (X.Elements("PendingJob").Any())
+            if (Fresh.Elements("PendingJob").Any())
                 throw new SPException("A deployment or retraction is already under way for the solution \"" + Name + "\".");
             XElement job = new XElement("PendingJob", new XAttribute("action", pAction), new XAttribute("time", pTime.ToString("o")));
             if (pApps != null)

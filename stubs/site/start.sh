@@ -26,6 +26,7 @@ ln -s 12/TEMPLATE/ADMIN "$site/_admin"
 ln -s 12/TEMPLATE/CONTROLTEMPLATES "$site/_controltemplates"
 cp "$root"/stubs/site/web.config "$root"/stubs/site/default.aspx "$site/"
 find "$root" -path "$root/tests" -prune -o -path '*/bin/Debug/*.dll' -print | xargs -I{} cp {} "$site/bin/"
+mkdir -p "$site/12/BIN" && cp "$root"/stubs/Stsadm/bin/Debug/* "$site/12/BIN/"
 
 # The farm file, and the search applications folder the registry names.
 if [ ! -f "$farm" ]; then
