@@ -146,7 +146,7 @@ namespace Microsoft.Office.Server.Search.Query
     public class FullTextSqlQuery : Query
     {
         private static readonly Regex sSql = new Regex(
-            @"^\s*SELECT\s+(?<cols>[\w\s,]+?)\s+FROM\s+Scope\(\)\s+WHERE\s*(""scope""\s*=\s*'(?<scope>(?:[^']|'')*)'\s+AND\s+)?FREETEXT\(\s*'(?<text>(?:[^']|'')*)'\s*\)\s*$",
+            @"^\s*SELECT\s+(?<cols>[\w\s,]+?)\s+FROM\s+Scope\(\)\s+WHERE\s+(""scope""\s*=\s*'(?<scope>(?:[^']|'')*)'\s+AND\s+)?FREETEXT\(\s*'(?<text>(?:[^']|'')*)'\s*\)\s*$",
             RegexOptions.IgnoreCase);
 
         public FullTextSqlQuery(ServerContext context) : base(context) { }

@@ -61,8 +61,10 @@ http {
 }
 CONF
 mkdir -p "$site/.nginx"
-(cd "$site" && MONO_IOMAP=all SP_FARM_FILE="$farm" SP_HIVE="$site/12" nohup fastcgi-mono-server4 \
-  /applications=/:"$site" /socket=tcp:127.0.0.1:$((port + 1)) /loglevels=Error > "$site/fastcgi.log" 2>&1 & echo $! > "$site/fastcgi.pid")
+cd "$site"
+MONO_IOMAP=all SP_FARM_FILE="$farm" SP_HIVE="$site/12" nohup fastcgi-mono-server4 \
+  /applications=/:"$site" /socket=tcp:127.0.0.1:$((port + 1)) /loglevels=Error > "$site/fastcgi.log" 2>&1 &
+echo $! > "$site/fastcgi.pid"
 nginx -c "$site/nginx.conf" -p "$site" -g 'daemon on;' 2>/dev/null
 for i in $(seq 1 60); do
   curl -sf -o /dev/null "http://127.0.0.1:$port/_layouts/settings.aspx" && break
