@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Talnevan.Blog.VirtualEarth.DataMap;
 using Xunit;
 
@@ -11,7 +12,7 @@ namespace Talnevan.Tests
             using (new FarmFile(string.Empty))
             {
                 var puntos = Fachada.GetPuntosMapa("Puntos");
-                Assert.Equal(2, puntos.Count);
+                Assert.Equal(3, puntos.Count);
                 Assert.Equal("Sol", puntos[0].Nombre);
                 Assert.Equal("-3.7038", puntos[0].Longitud);
 
@@ -20,7 +21,40 @@ namespace Talnevan.Tests
                 Assert.Equal(string.Empty, cibeles.Telefono);
 
                 Assert.Null(Fachada.GetPuntosMapa("Vacia"));
+                Assert.Null(Fachada.GetHPuntoMapaPorId("9", "Puntos"));
             }
+        }
+
+        private const string List = "ctl02$ddlPuntos";
+
+        [Fact]
+        public void ChoosingAPointEmitsItsMapScriptAndShowsItsAddress()
+        {
+            var site = new WebSite();
+            string page = site.Get("/");
+            Assert.Contains("<option value=\"Select a point\">Select a point</option>", page);
+            Assert.Contains("<option value=\"2\">Cibeles</option>", page);
+
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "1" }, { "__EVENTTARGET", List } });
+            Assert.Contains("function LoadMapa(){var lVeLatLOng = new VELatLong(40.4168, -3.7038);GetMap(lVeLatLOng,5);AddPushpin(lVeLatLOng,'Sol','\\u003cb\\u003eDirección 1: \\u003c/b\\u003ePuerta del Sol\\u003cbr/\\u003e\\u003cb\\u003eTelefono: \\u003c/b\\u003e911\\u003cbr/\\u003e');};", page);
+            Assert.Contains("lblDireccion\">Puerta del Sol</span>", page);
+
+            // A point without an address keeps the label; "Select a point" clears it.
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "3" }, { "__EVENTTARGET", List } });
+            Assert.Contains("AddPushpin(lVeLatLOng,'Retiro','')", page);
+            Assert.Contains("lblDireccion\">Puerta del Sol</span>", page);
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "Select a point" }, { "__EVENTTARGET", List } });
+            Assert.DoesNotContain("function LoadMapa", page);
+            Assert.Contains("lblDireccion\"></span>", page);
+        }
+
+        [Fact]
+        public void AListWithoutTheMapContentTypeIsRefused()
+        {
+            var site = new WebSite();
+            string page = site.Post("/", site.Get("/"), new Dictionary<string, string> { { "MapList", "Vacia" }, { "ApplyMapList", "Apply" } });
+            Assert.Contains("The list Vacia hasn't associated the content type TalnevanVirtualEarthMap", page);
+            Assert.Contains("<option value=\"1\">Sol</option>", page);
         }
     }
 }

@@ -1,7 +1,23 @@
 <%@ Page Language="C#" %>
 <%@ Register TagPrefix="Search" Namespace="Talnevan.Blog.Search.UI.WebParts" Assembly="Talnevan.Blog.Search.UI.WebParts" %>
 <%@ Register TagPrefix="Map" Namespace="Talnevan.Blog.VirtualEarth.WSP" Assembly="Talnevan.Blog.VirtualEarth.WSP" %>
-<%-- Stand-in for a SharePoint web part page holding the project's three web parts. --%>
+<%-- Stand-in for a SharePoint web part page holding the project's three web parts. Its plain tool
+     pane sets the map web part's list name, showing the error when the web part refuses it. --%>
+<script runat="server">
+    protected void Page_Init(object sender, EventArgs e)
+    {
+        string list = Request.Form["MapList"];
+        if (string.IsNullOrEmpty(list)) return;
+        try
+        {
+            TalnevanBlogVirtualEarthWebPart.NombreLista = list;
+        }
+        catch (Exception ex)
+        {
+            ToolPaneError.Text = ex.Message;
+        }
+    }
+</script>
 <!DOCTYPE html>
 <html>
 <head runat="server"><title>Talnevan Blog</title></head>
@@ -16,6 +32,8 @@
   <Search:WebPartResultadoSearchSql ID="WebPartResultadoSearchSql" runat="server" />
   <h2>Map</h2>
   <Map:TalnevanBlogVirtualEarthWebPart ID="TalnevanBlogVirtualEarthWebPart" runat="server" NombreLista="Puntos" />
+  <p>Tool pane, List Map: <asp:TextBox ID="MapList" runat="server" /> <asp:Button ID="ApplyMapList" runat="server" Text="Apply" />
+  <asp:Label ID="ToolPaneError" runat="server" CssClass="ms-error" /></p>
 </form>
 </body>
 </html>
