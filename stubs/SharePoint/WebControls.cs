@@ -108,6 +108,15 @@ namespace Microsoft.SharePoint.WebControls
         public void MakeTabAvailable(string tabId) { mTabs.Add(tabId); }
         public void MakeContextualGroupInitiallyVisible(string contextualGroupId, string contextualGroupCommand) { }
         public void SetInitialTabId(string tabId, string tabCommand) { InitialTabId = tabId; }
+
+        /// <summary>The tab's commands (the ribbon's child markup), once the page made the ribbon visible.</summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!CommandUIVisible) return;
+            writer.Write("<div class=\"ms-ribbon\" data-tabs=\"" + HttpUtility.HtmlAttributeEncode(string.Join(" ", mTabs)) + "\" data-initial-tab=\"" + HttpUtility.HtmlAttributeEncode(InitialTabId) + "\">");
+            RenderChildren(writer);
+            writer.Write("</div>");
+        }
     }
 
     public interface IFieldEditor
