@@ -44,8 +44,14 @@ namespace Talnevan.Tests
             {
                 string type = Attr(m.Value, "type") ?? "text";
                 string name = Attr(m.Value, "name");
-                if (name == null || type == "submit" || type == "image" || ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked"))) continue;
+                if (name == null || type == "submit" || type == "image" || type == "button" || type == "reset" || ((type == "checkbox" || type == "radio") && !m.Value.Contains("checked"))) continue;
                 data[name] = HttpUtility.HtmlDecode(Attr(m.Value, "value") ?? (type == "checkbox" ? "on" : string.Empty));
+            }
+            foreach (Match m in Regex.Matches(pHtml, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+            {
+                Match option = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"");
+                if (!option.Success) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
+                if (option.Success) data[m.Groups[1].Value] = HttpUtility.HtmlDecode(option.Groups[1].Value);
             }
             foreach (var f in pFields) data[f.Key] = f.Value;
             var body = new StringBuilder();

@@ -19,12 +19,15 @@ for part in "$root"/0*_*/; do
   [ -d "$part/src/12" ] && cp -r "$part/src/12/." "$site/12/"
 done
 cp -r "$root/007_TalnevanConfigurationDocLibSP/src/Layouts/." "$site/12/TEMPLATE/LAYOUTS/"
+cp "$root"/007_TalnevanConfigurationDocLibSP/src/Resources/*.resx "$site/12/Resources/"
 find "$site/12" -name '*.cs' -delete
 cp -r "$root/stubs/site/12/." "$site/12/"
 ln -s 12/TEMPLATE/LAYOUTS "$site/_layouts"
 ln -s 12/TEMPLATE/ADMIN "$site/_admin"
 ln -s 12/TEMPLATE/CONTROLTEMPLATES "$site/_controltemplates"
 cp "$root"/stubs/site/web.config "$root"/stubs/site/default.aspx "$site/"
+# The application's global resources, as SharePoint deploys a solution's resources into them.
+cp "$root"/007_TalnevanConfigurationDocLibSP/src/Resources/*.resx "$site/App_GlobalResources/"
 find "$root" -path "$root/tests" -prune -o -path '*/bin/Debug/*.dll' -print | xargs -I{} cp {} "$site/bin/"
 mkdir -p "$site/12/BIN" && cp "$root"/stubs/Stsadm/bin/Debug/* "$site/12/BIN/"
 
