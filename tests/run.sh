@@ -11,6 +11,9 @@ mkdir -p "$SITE"
 sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#HIVE/site#$SITE#" data/farm.xml > "$SP_FARM_FILE"
 bash ../stubs/site/start.sh >/dev/null
 trap 'bash ../stubs/site/stop.sh' EXIT
+# The document library configuration feature puts its resources in place for 012's page
+# (the URL is the site collection's in the tests' farm).
+SP_HIVE=$SITE/12 mono "$SITE/12/BIN/stsadm.exe" -o activatefeature -name Talnevan.Blog.DocLibConfigurations -url http://127.0.0.1:8080 >/dev/null
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
 out=$(mktemp)
 status=0

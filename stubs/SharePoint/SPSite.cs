@@ -42,7 +42,7 @@ namespace Microsoft.SharePoint
         public string Url { get { return FarmStore.Get(X, "url").TrimEnd('/'); } }
         public SPWeb RootWeb { get { return new SPWeb(this, X.Element("Web")); } }
         public SPWebCollection AllWebs { get { return new SPWebCollection(this, X.Descendants("Web")); } }
-        public SPWebApplication WebApplication { get { return new SPWebApplication(X.Parent.Parent); } }
+        public SPWebApplication WebApplication { get { return new SPWebApplication(X.Parent); } }
 
         public SPWeb OpenWeb()
         {
