@@ -8,7 +8,7 @@ dotnet build Talnevan.Tests.csproj -nologo -v q
 export PORT=${TEST_PORT:-8091} SITE=$PWD/bin/site
 export SP_FARM_FILE=$SITE/farm.xml TEST_SITE_URL=http://127.0.0.1:$PORT TEST_SITE_FARM=$SITE/farm.xml
 mkdir -p "$SITE"
-sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#HIVE/site#$SITE#" data/farm.xml > "$SP_FARM_FILE"
+sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#HIVE/site#$SITE#g" data/farm.xml > "$SP_FARM_FILE"
 bash ../stubs/site/start.sh >/dev/null
 trap 'bash ../stubs/site/stop.sh' EXIT
 # The document library configuration feature puts its resources in place for 012's page

@@ -96,9 +96,9 @@ namespace Talnevan.Blog.CustomField
 
             ClientScriptManager scriptManager = this.Page.ClientScript;
 
-            // The callback result is handed to the client function OnCallbackComplete; the empty
-            // context argument is passed through unchanged.
-            String cbReference = scriptManager.GetCallbackEventReference(this, "arg", "OnCallbackComplete", "");
+            // The callback result is handed to the client function OnCallbackComplete; the context
+            // argument of CheckUniqeField is passed through unchanged.
+            String cbReference = scriptManager.GetCallbackEventReference(this, "arg", "OnCallbackComplete", "context");
             String callbackScript = "function CheckUniqeField(arg, context) {" + cbReference + "; }";
             scriptManager.RegisterClientScriptBlock(this.GetType(), "CheckUniqeField", callbackScript, true);
 

@@ -33,9 +33,13 @@ mkdir -p "$site/12/BIN" && cp "$root"/stubs/Stsadm/bin/Debug/* "$site/12/BIN/"
 
 # The farm file, and the search applications folder the registry names.
 if [ ! -f "$farm" ]; then
-  sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#\"SITE\"#\"$site\"#" -e "s#127.0.0.1:8080#127.0.0.1:$port#g" "$root/stubs/farm.xml" > "$farm"
+  sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#\"SITE\"#\"$site\"#" -e "s#=SITE/#=$site/#" -e "s#127.0.0.1:8080#127.0.0.1:$port#g" "$root/stubs/farm.xml" > "$farm"
 fi
 mkdir -p "$site/searchapps"
+# The sample database that the sample farm's BdcWss column reads through OleDb.
+[ -f "$site/clientes.db" ] || python3 -c 'import sqlite3, sys
+db = sqlite3.connect(sys.argv[1]); db.execute("CREATE TABLE Clientes (Id INTEGER PRIMARY KEY, Nombre TEXT)")
+db.executemany("INSERT INTO Clientes (Nombre) VALUES (?)", [("Ana Ruiz",), ("Luis Gil",), ("Eva Sanz",)]); db.commit()' "$site/clientes.db"
 csharp -e 'var k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Shared Tools\Web Server Extensions\12.0"); k.SetValue("SharePoint", "Installed"); k.Close();
 k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Office Server\12.0\Search\Global\Gathering Manager"); k.SetValue("DefaultApplicationsPath", "'"$site/searchapps/"'"); k.Close();' >/dev/null
 
