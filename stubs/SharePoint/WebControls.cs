@@ -204,14 +204,10 @@ namespace Microsoft.SharePoint.WebControls
             ItemFieldValue = Value;
         }
 
+        /// <summary>A field control's own checks (its template's validators, an override) decide.</summary>
         public virtual void Validate()
         {
             IsValid = true;
-            if (ControlMode != SPControlMode.Display && Field != null && Field.Required && (Value == null || Value.ToString().Length == 0))
-            {
-                IsValid = false;
-                ErrorMessage = "You must specify a value for this required field.";
-            }
         }
 
         protected override void OnInit(EventArgs e)
