@@ -48,9 +48,10 @@ namespace Talnevan.Tests
         {
             var site = new WebSite();
             string html = site.Get(Page);
-            Assert.DoesNotContain("lastRun", site.FarmText);
+            System.Func<string> job = () => System.Text.RegularExpressions.Regex.Match(site.FarmText, "<Job [^>]*name=\"Prepare query suggestions\"[^>]*>").Value;
+            Assert.DoesNotContain("lastRun", job());
             Callback(site, html, "runJob:|" + Svc + ":|" + App);
-            Assert.Contains("lastRun=", site.FarmText);
+            Assert.Contains("lastRun=", job());
 
             Assert.StartsWith("e", Callback(site, html, "runJob:|" + Fast + ":|" + FastContent));
             // An argument without the first id cannot be parsed: the error reaches the client too.
