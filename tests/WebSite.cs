@@ -37,7 +37,7 @@ namespace Talnevan.Tests
         }
 
         /// <summary>Posts the page's form back with its inputs (hidden ones included), changed by pFields.</summary>
-        public string Post(string pPath, string pHtml, IDictionary<string, string> pFields)
+        public string Post(string pPath, string pHtml, IDictionary<string, string> pFields, string[] pFile = null)
         {
             var data = new Dictionary<string, string>();
             foreach (Match m in Regex.Matches(pHtml, "<input[^>]*>"))
@@ -54,11 +54,26 @@ namespace Talnevan.Tests
                 if (option.Success) data[m.Groups[1].Value] = HttpUtility.HtmlDecode(option.Groups[1].Value);
             }
             foreach (var f in pFields) data[f.Key] = f.Value;
+            if (pFile != null) return PostMultipart(pPath, data, pFile);
             var body = new StringBuilder();
             foreach (var d in data) body.Append(body.Length == 0 ? "" : "&").Append(HttpUtility.UrlEncode(d.Key)).Append('=').Append(HttpUtility.UrlEncode(d.Value));
             var request = (HttpWebRequest)WebRequest.Create(Url + pPath);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
+            return Send(request, Encoding.UTF8.GetBytes(body.ToString()));
+        }
+
+        /// <summary>Posts the form as multipart data with one file: field name, file name, content type, content.</summary>
+        private string PostMultipart(string pPath, Dictionary<string, string> pData, string[] pFile)
+        {
+            string boundary = "----talnevan" + Guid.NewGuid().ToString("N");
+            var body = new StringBuilder();
+            foreach (var d in pData)
+                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + d.Key + "\"\r\n\r\n" + d.Value + "\r\n");
+            body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + pFile[0] + "\"; filename=\"" + pFile[1] + "\"\r\nContent-Type: " + pFile[2] + "\r\n\r\n" + pFile[3] + "\r\n--" + boundary + "--\r\n");
+            var request = (HttpWebRequest)WebRequest.Create(Url + pPath);
+            request.Method = "POST";
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
             return Send(request, Encoding.UTF8.GetBytes(body.ToString()));
         }
 

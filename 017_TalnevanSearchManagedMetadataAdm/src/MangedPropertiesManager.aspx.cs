@@ -50,12 +50,15 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
 
         /// <summary>
         /// The user controls are created in PreInit so they exist before Init and Load, where they
-        /// are configured and added to the panels.
+        /// are configured and added to the panels. Fixed ids keep their posted fields' names the
+        /// same whichever tab a request adds first.
         /// </summary>
         protected void Page_PreInit(object sender, EventArgs e)
         {
             mList = (UCManagedPorpertiesList)this.Page.LoadControl("UCManagedPorpertiesList.ascx");
+            mList.ID = "mList";
             mImportProperties = (UCImportManagedPorperties)this.Page.LoadControl("UCImportManagedPorperties.ascx");
+            mImportProperties.ID = "mImportProperties";
         }
 
         protected void Page_Init(object sender, EventArgs e)

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Talnevan.Search.Managed.Metadata.Dom;
+using Talnevan.Search.Utility;
+using Xunit;
+
+namespace Talnevan.Tests
+{
+    /// <summary>017's managed properties page over 018's DOM and 021's utilities.</summary>
+    public class ManagedPropertiesTests
+    {
+        private const string Page = "/_admin/Talnevan/ManagedPropertiesManager/MangedPropertiesManager.aspx";
+
+        private static string Schema(string pName) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schemas", pName); }
+
+        /// <summary>The DOM with handlers on its two events, as the page's controls subscribe them.</summary>
+        private static DomMetadataProperty Dom(string pProvider)
+        {
+            var dom = new DomMetadataProperty(pProvider, Schema("MetadataPropertySchema.xsd"), Schema("ManagedPropertiesErrors.xsd"));
+            dom.mImpExpCopyOkEvent += (s, e) => { };
+            dom.mImpExpCopyErrorEvent += (s, e) => { };
+            return dom;
+        }
+
+        private static XmlDocument Doc(string pXml)
+        {
+            var d = new XmlDocument();
+            d.LoadXml("<ManagedProperties>" + pXml + "</ManagedProperties>");
+            return d;
+        }
+
+        private static string Property(string pName, string pType, string pMapping)
+        {
+            return "<MetadataProperty PropertyName=\"" + pName + "\" Type=\"" + pType + "\" MayBeDeleted=\"False\" UseInScope=\"True\"><PropertiesMappings><Mapping>" + pMapping + "</Mapping></PropertiesMappings></MetadataProperty>";
+        }
+
+        [Fact]
+        public void TheTickedPropertiesOfTheChosenProviderAreExported()
+        {
+            var site = new WebSite();
+            string html = site.Get(Page);
+            Assert.Contains("<option value=\"SSPOtro\">SSPOtro</option>", html);
+            Assert.Contains("<td>Size</td>", html);
+            Assert.Contains("<td>Otra</td>", site.Post(Page, html, new Dictionary<string, string> { { "ddlShared", "SSPOtro" }, { "__EVENTTARGET", "ddlShared" } }));
+
+            string xml = site.Post(Page, html, new Dictionary<string, string> { { "propSelected", "0;2" }, { "__EVENTTARGET", "lkbExpImp" } });
+            var exported = new XmlDocument();
+            exported.LoadXml(xml);
+            Assert.Equal(2, exported.SelectNodes("/ManagedProperties/MetadataProperty").Count);
+            Assert.Equal("ows_Title", exported.SelectSingleNode("//MetadataProperty[@PropertyName='Title']/PropertiesMappings/Mapping[@Category='SharePoint']").InnerText);
+            Assert.NotNull(exported.SelectSingleNode("//MetadataProperty[@PropertyName='Size'][@Type='Integer']"));
+        }
+
+        [Fact]
+        public void AFileOfNewPropertiesIsImportedAndProblemsAreListed()
+        {
+            var site = new WebSite();
+            string html = site.Post(Page, site.Get(Page), new Dictionary<string, string> { { "__EVENTTARGET", "mnuTabs" }, { "__EVENTARGUMENT", "1" } });
+            var import = new Dictionary<string, string> { { "__EVENTTARGET", "lkbExpImp" } };
+            Assert.Contains("You must load a file", site.Post(Page, html, import));
+            Assert.Contains("You must load a XML file", site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.txt", "text/plain", "x" }));
+
+            string file = "<ManagedProperties>" + Property("Cliente", "Text", "ows_Title") + "</ManagedProperties>";
+            Assert.Contains("The properties was imported to the Shared Services Providers", site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.xml", "text/xml", file }));
+            Assert.Matches("<ManagedProperty name=\"Cliente\" pid=\"5\" type=\"Text\"[^>]*>\\s*<Mapping propset=\"00130329-0000-0130-c000-000000131346\" name=\"ows_Title\"", site.FarmText);
+
+            file = "<ManagedProperties>" + Property("Title", "Text", "ows_Title") + Property("Nuevo", "Text", "ows_Nada") + "</ManagedProperties>";
+            string errors = Regex.Replace(site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.xml", "text/xml", file }), "\\s+<", "<");
+            Assert.Contains("<td>Title</td><td></td><td></td><td>The property exists in the SSP</td>", errors);
+            Assert.Contains("<td></td><td>ows_Nada</td><td></td><td>The mappings not exist in this SSP</td>", errors);
+        }
+
+        [Fact]
+        public void DeletionRemovesThePropertiesOfTheDocument()
+        {
+            using (var farm = new FarmFile())
+            {
+                Dom("SSPSidmossfa").DeleteAllManagedProperty(Doc(Property("Title", "Text", "ows_Title") + Property("Size", "Integer", "")));
+                Assert.DoesNotContain("name=\"Title\" pid", farm.Text);
+                Assert.DoesNotContain("name=\"Size\"", farm.Text);
+                Assert.Contains("name=\"Author\"", farm.Text);
+            }
+        }
+
+        [Fact]
+        public void EachTypeNameMakesItsTypeAndAnUnknownOneIsRefused()
+        {
+            using (var farm = new FarmFile())
+            {
+                string all = "";
+                foreach (string type in new[] { "Binary", "DateTime", "Decimal", "Text", "Integer", "Unsupported", "YesNo" })
+                    all += Property("P" + type, type, "ows_Title");
+                Dom("SSPSidmossfa").RunImportation(Doc(all));
+                Assert.Contains("name=\"PYesNo\" pid=\"11\" type=\"YesNo\" enabledForScoping=\"true\"", farm.Text);
+                Assert.Contains("name=\"PBinary\" pid=\"5\" type=\"Binary\"", farm.Text);
+
+                var dom = Dom("SSPSidmossfa");
+                var ex = Assert.Throws<Exception>(() => dom.RunImportation(Doc(Property("Raro", "Guid", "ows_Title"))));
+                Assert.Equal("The value for the attribute Type is not supported", ex.Message);
+                Assert.Equal("Type Not Exist", dom.XmlDocWithWErrors.SelectSingleNode("//Error").Attributes["Error"].Value);
+            }
+        }
+
+        [Fact]
+        public void OnlyTheTickedRowsAreSelected()
+        {
+            var export = Doc(Property("A", "Text", "x") + Property("B", "Text", "y") + Property("C", "Text", "z"));
+            var set = new DataSet();
+            set.ReadXml(new XmlNodeReader(export));
+            XmlDocument chosen = Utilities.GetPropertiesSelectedByUser(set.Tables[0], export, ";2;;0", new System.Xml.Schema.XmlSchema());
+            var names = new List<string>();
+            foreach (XmlNode n in chosen.SelectNodes("/ManagedProperties/MetadataProperty")) names.Add(n.Attributes["PropertyName"].Value);
+            Assert.Equal(new[] { "C", "A" }, names);
+        }
+    }
+}
