@@ -50,7 +50,8 @@ namespace Talnevan.Tests
             foreach (Match m in Regex.Matches(pHtml, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
             {
                 Match option = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"");
-                if (!option.Success) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
+                // A drop-down sends its first option when none is selected; a list box sends nothing.
+                if (!option.Success && !Regex.IsMatch(m.Value.Substring(0, m.Value.IndexOf('>')), "size=|multiple")) option = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"");
                 if (option.Success) data[m.Groups[1].Value] = HttpUtility.HtmlDecode(option.Groups[1].Value);
             }
             foreach (var f in pFields) data[f.Key] = f.Value;

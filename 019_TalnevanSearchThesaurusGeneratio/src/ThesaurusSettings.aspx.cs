@@ -598,7 +598,7 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
             if (!(lstReplacement.SelectedIndex < 0))
             {
                 string sReplacemntName = lstReplacement.SelectedItem.Value;
-                if (mSidThesaurus.DeletepSynonymsByName(sReplacemntName))
+                if (mSidThesaurus.DeleteReplacementByName(sReplacemntName))
                 {
                     int index = lstReplacement.SelectedIndex;
                     

@@ -127,6 +127,13 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
 
         #region Constructors
 
+        /// <summary>
+        /// An empty thesaurus, filled by TalnevanThesaurusPersisted from its persisted fields.
+        /// </summary>
+        internal TalnevanThesaurus()
+        {
+        }
+
         public TalnevanThesaurus(int pDiacriticsSensitive, tsFile pTsFileSelected)
         {
 
@@ -135,8 +142,8 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
             mSynonyms = new List<SynonymTs>();
             mTsFileSelected = pTsFileSelected;
 
-            // Loading goes through the fixed site URL, not the current request's site.
-            InitializateThesaurusTest();            
+            // Loading goes through the current request's site.
+            InitializateThesaurus();            
         }
 
         #endregion

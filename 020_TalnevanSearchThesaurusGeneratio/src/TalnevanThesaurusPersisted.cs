@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.SharePoint.Administration;
 using System.Xml.Serialization;
 using System.IO;
+using System.Xml;
 
 namespace Talnevan.Search.Thesaurus.Generation.Dom
 {
@@ -69,19 +70,38 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
         #region Persist/Get Sidery Thesaurus
 
         /// <summary>
-        /// Has no body, so nothing is stored.
+        /// Stores the thesaurus (its lists, flag, documents, paths and file) in the persisted fields
+        /// and saves them in the farm.
         /// </summary>
         public  void PersistTalnevanThesaurus(TalnevanThesaurus pSidThesaurus)
         {
+            mReplacements = SerializeList(pSidThesaurus.IReplacements);
+            mSynonyms = SerializeList(pSidThesaurus.ISynonyms);
+            mDiacriticsSensitive = pSidThesaurus.IDiacriticsSensitive;
+            mXmlTsOriginal = pSidThesaurus.IxmlTsFileOrginal.OuterXml;
+            mXmlTsToModify = pSidThesaurus.IXmlTsToModify.OuterXml;
+            mOfficeServerPath = pSidThesaurus.IOfficeServerPath;
+            mPathTsServer = pSidThesaurus.IPathTsServer;
+            mTsFileSelected = SerializeTsFile(pSidThesaurus.ITsFileSelected);
+            this.Update();
         }
 
         /// <summary>
-        /// Always returns null.
+        /// Rebuilds the thesaurus from the persisted fields, without reading its file again.
         /// </summary>
         public TalnevanThesaurus GetTalnevanThesaurusPersisted()
         {
-            TalnevanThesaurus talnevanThesaurus = null;
-            
+            TalnevanThesaurus talnevanThesaurus = new TalnevanThesaurus();
+            talnevanThesaurus.IReplacements = DeserializeReplacements(mReplacements);
+            talnevanThesaurus.ISynonyms = DeserializeSynonyms(mSynonyms);
+            talnevanThesaurus.IDiacriticsSensitive = mDiacriticsSensitive;
+            talnevanThesaurus.IxmlTsFileOrginal = new XmlDocument();
+            talnevanThesaurus.IxmlTsFileOrginal.LoadXml(mXmlTsOriginal);
+            talnevanThesaurus.IXmlTsToModify = new XmlDocument();
+            talnevanThesaurus.IXmlTsToModify.LoadXml(mXmlTsToModify);
+            talnevanThesaurus.IOfficeServerPath = mOfficeServerPath;
+            talnevanThesaurus.IPathTsServer = mPathTsServer;
+            talnevanThesaurus.ITsFileSelected = DeserializeTsFile(mTsFileSelected);
             return talnevanThesaurus;
         }
         #endregion

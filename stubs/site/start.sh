@@ -35,7 +35,7 @@ mkdir -p "$site/12/BIN" && cp "$root"/stubs/Stsadm/bin/Debug/* "$site/12/BIN/"
 if [ ! -f "$farm" ]; then
   sed -e "s#\"USER\"#\"$(id -un)\"#" -e "s#\"SITE\"#\"$site\"#" -e "s#=SITE/#=$site/#" -e "s#127.0.0.1:8080#127.0.0.1:$port#g" "$root/stubs/farm.xml" > "$farm"
 fi
-mkdir -p "$site/searchapps"
+mkdir -p "$site/searchapps" && cp -rn "$root/stubs/searchapps/." "$site/searchapps/"
 # The sample database that the sample farm's BdcWss column reads through OleDb.
 [ -f "$site/clientes.db" ] || python3 -c 'import sqlite3, sys
 db = sqlite3.connect(sys.argv[1]); db.execute("CREATE TABLE Clientes (Id INTEGER PRIMARY KEY, Nombre TEXT)")
