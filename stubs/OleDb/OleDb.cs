@@ -93,7 +93,6 @@ namespace System.Data.OleDb
             throw new InvalidCastException("Specified cast is not valid.");
         }
 
-        public int FieldCount { get { return mReader.FieldCount; } }
         public void Close() { mReader.Close(); }
         public void Dispose() { Close(); }
     }

@@ -188,9 +188,6 @@ namespace Microsoft.Office.Server.Search.Query
         internal ResultTable(DataTable pTable) { mTable = pTable; mReader = pTable.CreateDataReader(); }
 
         public int RowCount { get { return mTable.Rows.Count; } }
-        public int TotalRows { get { return mTable.Rows.Count; } }
-        public ResultType ResultType { get { return ResultType.RelevantResults; } }
-        public DataTable Table { get { return mTable; } }
 
         public object this[int i] { get { return mReader[i]; } }
         public object this[string name] { get { return mReader[name]; } }

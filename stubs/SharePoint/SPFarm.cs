@@ -306,11 +306,6 @@ namespace Microsoft.SharePoint.Administration
                     z => new SPIisSettings { Path = new DirectoryInfo(FarmStore.Get(z, "path")) });
             }
         }
-
-        public IEnumerable<SPJobDefinition> JobDefinitions
-        {
-            get { return X.Elements("Job").Select(j => new SPJobDefinition(j)).ToList(); }
-        }
     }
 
     public class SPService : SPPersistedObject

@@ -36,7 +36,6 @@ namespace Microsoft.SharePoint
         public string Title { get { return FarmStore.Get(X, "title", InternalName); } set { FarmStore.Set(X, "title", value); } }
         public string TypeAsString { get { return FarmStore.Get(X, "type"); } }
         public bool Required { get { return FarmStore.GetBool(X, "required"); } set { FarmStore.Set(X, "required", value); } }
-        public SPFieldCollection ParentFields { get { return mFields; } }
 
         public object GetCustomProperty(string propertyName)
         {
@@ -100,10 +99,6 @@ namespace Microsoft.SharePoint
                 return Build(FarmStore.Get(x, "type"), new object[] { this, FarmStore.Get(x, "name") });
             }
         }
-
-        public SPField GetField(string name) { return this[name]; }
-
-        public bool ContainsField(string name) { return Find(name) != null; }
 
         /// <summary>Makes a new field of the type; it is saved by Add.</summary>
         public SPField CreateNewField(string typeName, string displayName)

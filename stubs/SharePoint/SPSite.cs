@@ -81,7 +81,6 @@ namespace Microsoft.SharePoint
         }
 
         public CultureInfo UICulture { get { return new CultureInfo((int)Language); } }
-        public CultureInfo Locale { get { return UICulture; } }
 
         /// <summary>The sub webs: every user of the stand-in may see all of them.</summary>
         public SPWebCollection GetSubwebsForCurrentUser()
@@ -89,11 +88,11 @@ namespace Microsoft.SharePoint
             return Webs;
         }
 
-        public void Update() { FarmStore.Save(); }
         public void Dispose() { }
     }
 
-    public class SPWebCollection : IEnumerable
+    public class SPWebCollection
+ : IEnumerable
     {
         private SPSite mSite;
         private List<XElement> mWebs;
@@ -231,7 +230,6 @@ namespace Microsoft.SharePoint
         internal SPListItem(SPList pList, XElement pX, XElement pNewIn = null) { mList = pList; X = pX; mNewIn = pNewIn; }
 
         public int ID { get { return FarmStore.GetInt(X, "id"); } }
-        public SPList ParentList { get { return mList; } }
 
         public object this[string fieldName]
         {
