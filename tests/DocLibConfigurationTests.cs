@@ -20,7 +20,7 @@ namespace Talnevan.Tests
                 string target = Path.Combine(farm.Folder, "site", "App_GlobalResources");
                 Directory.CreateDirectory(target);
                 Directory.CreateDirectory(hive);
-                foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources")))
+                foreach (string f in Directory.GetFiles(Path.Combine(FarmFile.Bin, "Resources")))
                     File.Copy(f, Path.Combine(hive, Path.GetFileName(f)));
                 File.WriteAllText(Path.Combine(target, "Talnevan.Blog.Configuration.resx"), "old");
                 File.SetAttributes(Path.Combine(target, "Talnevan.Blog.Configuration.resx"), FileAttributes.ReadOnly);

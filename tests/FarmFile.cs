@@ -11,6 +11,9 @@ namespace Talnevan.Tests
     /// SP_FARM_FILE and SP_HIVE, with a web request for SPContext when one is asked for.</summary>
     public sealed class FarmFile : IDisposable
     {
+        /// <summary>The tests' build folder, where their data files are.</summary>
+        public static readonly string Bin = System.IO.Path.GetDirectoryName(typeof(FarmFile).Assembly.Location);
+
         public readonly string Folder;
         public readonly string Path;
 
@@ -19,7 +22,7 @@ namespace Talnevan.Tests
             Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(System.IO.Path.Combine(Folder, "site"));
             Path = System.IO.Path.Combine(Folder, "farm.xml");
-            string source = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "farm.xml");
+            string source = System.IO.Path.Combine(FarmFile.Bin, "data", "farm.xml");
             File.WriteAllText(Path, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/", Folder + "/"));
             Environment.SetEnvironmentVariable("SP_FARM_FILE", Path);
             Environment.SetEnvironmentVariable("SP_HIVE", Folder);

@@ -32,7 +32,7 @@ namespace Talnevan.Tests
         {
             Directory.CreateDirectory(Path.Combine(pFarm.Folder, "BIN"));
             foreach (string f in new[] { "stsadm.exe", "Microsoft.SharePoint.dll" })
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(pFarm.Folder, "BIN", f));
+                File.Copy(Path.Combine(FarmFile.Bin, f), Path.Combine(pFarm.Folder, "BIN", f));
             string batch = Path.Combine(pFolder, "ExecuteTimerJob.bat");
             File.Copy(pBatch, batch);
             Mono.Unix.Native.Syscall.chmod(batch, Mono.Unix.Native.FilePermissions.ACCESSPERMS);
@@ -116,7 +116,7 @@ namespace Talnevan.Tests
                 SPSolution.RunDueJobs(DateTime.Now);
                 Assert.True(SPFarm.Local.Solutions[BdcWssId].Deployed);
 
-                TimerJobBatch(farm, folder, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExecuteTimerJob.bat"));
+                TimerJobBatch(farm, folder, Path.Combine(FarmFile.Bin, "ExecuteTimerJob.bat"));
                 new BdcWssInstallerClass.InstallSolution().Uninstall(new Hashtable());
                 Assert.Null(SPFarm.Local.Solutions[BdcWssId]);
 

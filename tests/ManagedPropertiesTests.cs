@@ -15,7 +15,7 @@ namespace Talnevan.Tests
     {
         private const string Page = "/_admin/Talnevan/ManagedPropertiesManager/MangedPropertiesManager.aspx";
 
-        private static string Schema(string pName) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schemas", pName); }
+        private static string Schema(string pName) { return Path.Combine(FarmFile.Bin, "Schemas", pName); }
 
         /// <summary>The DOM with handlers on its two events, as the page's controls subscribe them.</summary>
         private static DomMetadataProperty Dom(string pProvider)

@@ -17,7 +17,8 @@ SP_HIVE=$SITE/12 mono "$SITE/12/BIN/stsadm.exe" -o activatefeature -name Talneva
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
 out=$(mktemp)
 status=0
-(cd bin/Debug && mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Talnevan.Tests.dll "$@") | tee "$out" || status=$?
+# In the runner's own AppDomain: unloading a test AppDomain can hang Mono's timer thread.
+(cd bin/Debug && mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" Talnevan.Tests.dll -appdomains denied "$@") | tee "$out" || status=$?
 summary=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*' "$out" | tail -1 || true)
 if [ -n "$summary" ]; then
   read -r total errors failed <<<"$(echo "$summary" | grep -o '[0-9]\+' | tr '\n' ' ')"
