@@ -22,8 +22,7 @@ namespace Talnevan.Tests
             Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "farm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(System.IO.Path.Combine(Folder, "site"));
             Path = System.IO.Path.Combine(Folder, "farm.xml");
-            string source = System.IO.Path.Combine(FarmFile.Bin, "data", "farm.xml");
-            File.WriteAllText(Path, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/", Folder + "/"));
+            Write(Path, System.IO.Path.Combine(Folder, "site"));
             Environment.SetEnvironmentVariable("SP_FARM_FILE", Path);
             Environment.SetEnvironmentVariable("SP_HIVE", Folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(Folder, "appdata"));
@@ -32,6 +31,14 @@ namespace Talnevan.Tests
         }
 
         public string Text { get { return File.ReadAllText(Path); } }
+
+        /// <summary>Writes the tests' farm to pPath: the user running the tests is its administrator and
+        /// pSiteFolder its site folder.</summary>
+        public static void Write(string pPath, string pSiteFolder)
+        {
+            string source = System.IO.Path.Combine(Bin, "data", "farm.xml");
+            File.WriteAllText(pPath, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/site", pSiteFolder));
+        }
 
         public void Dispose()
         {

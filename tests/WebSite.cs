@@ -22,8 +22,7 @@ namespace Talnevan.Tests
         /// <summary>Puts a fresh copy of the tests' farm under the site.</summary>
         public WebSite()
         {
-            string source = Path.Combine(FarmFile.Bin, "data", "farm.xml");
-            File.WriteAllText(FarmPath, File.ReadAllText(source).Replace("\"USER\"", "\"" + Environment.UserName + "\"").Replace("HIVE/site", Folder));
+            FarmFile.Write(FarmPath, Folder);
             File.SetLastWriteTimeUtc(FarmPath, DateTime.UtcNow.AddMinutes(++sStamp));
         }
 

@@ -35,14 +35,13 @@ namespace Microsoft.SharePoint
                 lock (sLock)
                 {
                     string path = FilePath;
-                    DateTime stamp = File.GetLastWriteTimeUtc(path);
-                    long length = new FileInfo(path).Length;
-                    if (sDoc == null || stamp != sStamp || length != sLength || sPath != path)
+                    FileInfo file = new FileInfo(path);
+                    if (sDoc == null || file.LastWriteTimeUtc != sStamp || file.Length != sLength || sPath != path)
                     {
                         sDoc = XDocument.Load(path);
                         sPath = path;
-                        sStamp = stamp;
-                        sLength = length;
+                        sStamp = file.LastWriteTimeUtc;
+                        sLength = file.Length;
                     }
                     return sDoc.Root;
                 }
@@ -53,9 +52,10 @@ namespace Microsoft.SharePoint
         {
             lock (sLock)
             {
-                sDoc.Save(FilePath);
-                sStamp = File.GetLastWriteTimeUtc(FilePath);
-                sLength = new FileInfo(FilePath).Length;
+                sDoc.Save(sPath);
+                FileInfo file = new FileInfo(sPath);
+                sStamp = file.LastWriteTimeUtc;
+                sLength = file.Length;
             }
         }
 

@@ -3,6 +3,7 @@
 // hive's TEMPLATE/XML folder.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -96,8 +97,13 @@ namespace Microsoft.SharePoint
             {
                 XElement x = Find(name);
                 if (x == null) throw new ArgumentException("Value does not fall within the expected range.");
-                return Build(FarmStore.Get(x, "type"), new object[] { this, FarmStore.Get(x, "name") });
+                return Wrap(x);
             }
+        }
+
+        private SPField Wrap(XElement x)
+        {
+            return Build(FarmStore.Get(x, "type"), new object[] { this, FarmStore.Get(x, "name") });
         }
 
         /// <summary>Makes a new field of the type; it is saved by Add.</summary>
@@ -118,7 +124,7 @@ namespace Microsoft.SharePoint
 
         public IEnumerator GetEnumerator()
         {
-            return mList.X.Elements("Field").Select(f => this[FarmStore.Get(f, "name")]).ToList().GetEnumerator();
+            return mList.X.Elements("Field").Select(Wrap).ToList().GetEnumerator();
         }
 
         private SPField Build(string pType, object[] pArgs)
@@ -129,33 +135,41 @@ namespace Microsoft.SharePoint
         }
     }
 
-    /// <summary>One FieldType of the hive's TEMPLATE/XML/fldtypes*.xml files.</summary>
+    /// <summary>One FieldType of the hive's TEMPLATE/XML/fldtypes*.xml files, read once per hive.</summary>
     public class FieldTypeDefinition
     {
-        public string TypeName { get; private set; }
-        public Type FieldTypeClass { get; private set; }
+        private static readonly Dictionary<string, Dictionary<string, FieldTypeDefinition>> sByHive = new Dictionary<string, Dictionary<string, FieldTypeDefinition>>();
+
+        private string mClassName;
+        private Type mClass;
+
+        /// <summary>The field class its FieldTypeClass names, loaded on first use.</summary>
+        public Type FieldTypeClass { get { return mClass ?? (mClassName == null ? null : mClass = LoadType(mClassName)); } }
         public string FieldEditorUserControl { get; private set; }
 
         public static FieldTypeDefinition Find(string pTypeName)
         {
             string folder = SPUtility.GetGenericSetupPath(@"TEMPLATE\XML");
-            if (!Directory.Exists(folder)) return null;
-            foreach (string file in Directory.GetFiles(folder, "fldtypes*.xml"))
+            Dictionary<string, FieldTypeDefinition> types;
+            lock (sByHive)
             {
-                foreach (XElement ft in XDocument.Load(file).Root.Elements("FieldType"))
+                if (!sByHive.TryGetValue(folder, out types))
                 {
-                    Func<string, string> field = n => ft.Elements("Field").Where(f => (string)f.Attribute("Name") == n).Select(f => f.Value.Trim()).FirstOrDefault();
-                    if (field("TypeName") != pTypeName) continue;
-                    string cls = field("FieldTypeClass");
-                    return new FieldTypeDefinition
-                    {
-                        TypeName = pTypeName,
-                        FieldTypeClass = cls == null ? null : LoadType(cls),
-                        FieldEditorUserControl = field("FieldEditorUserControl")
-                    };
+                    types = new Dictionary<string, FieldTypeDefinition>();
+                    if (Directory.Exists(folder))
+                        foreach (string file in Directory.GetFiles(folder, "fldtypes*.xml"))
+                            foreach (XElement ft in XDocument.Load(file).Root.Elements("FieldType"))
+                            {
+                                Func<string, string> field = n => ft.Elements("Field").Where(f => (string)f.Attribute("Name") == n).Select(f => f.Value.Trim()).FirstOrDefault();
+                                string name = field("TypeName");
+                                if (name != null && !types.ContainsKey(name))
+                                    types[name] = new FieldTypeDefinition { mClassName = field("FieldTypeClass"), FieldEditorUserControl = field("FieldEditorUserControl") };
+                            }
+                    sByHive[folder] = types;
                 }
             }
-            return null;
+            FieldTypeDefinition definition;
+            return types.TryGetValue(pTypeName ?? string.Empty, out definition) ? definition : null;
         }
 
         private static Type LoadType(string pQualifiedName)

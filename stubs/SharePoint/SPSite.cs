@@ -161,7 +161,7 @@ namespace Microsoft.SharePoint
 
         public SPListItemCollection GetItems(SPQuery query)
         {
-            return new SPListItemCollection(this, X.Elements("Item").Where(i => query.Matches(i)));
+            return new SPListItemCollection(this, X.Elements("Item").Where(query.Filter()));
         }
 
         public SPListItem GetItemById(int id)
@@ -282,17 +282,21 @@ namespace Microsoft.SharePoint
         public string Query { get; set; }
         public string ViewFields { get; set; }
 
-        internal bool Matches(XElement pItem)
+        /// <summary>The query, parsed once, as a test of an item's element.</summary>
+        internal Func<XElement, bool> Filter()
         {
-            if (string.IsNullOrEmpty(Query) || Query.Trim().Length == 0) return true;
+            if (string.IsNullOrWhiteSpace(Query)) return item => true;
             XElement where = XElement.Parse("<Query>" + Query + "</Query>").Element("Where");
-            if (where == null) return true;
+            if (where == null) return item => true;
             XElement eq = where.Element("Eq");
             if (eq == null) throw new SPException("Cannot complete this action. The query holds an unsupported operator.");
             string field = (string)eq.Element("FieldRef").Attribute("Name");
             string value = eq.Element("Value").Value;
-            object actual = new SPListItem(null, pItem)[field];
-            return actual != null && string.Equals(actual.ToString(), value, StringComparison.OrdinalIgnoreCase);
+            return item =>
+            {
+                object actual = new SPListItem(null, item)[field];
+                return actual != null && string.Equals(actual.ToString(), value, StringComparison.OrdinalIgnoreCase);
+            };
         }
     }
 

@@ -185,18 +185,26 @@ namespace Microsoft.SharePoint.WebControls
             Controls.Add(TemplateContainer);
         }
 
+        /// <summary>The .ascx file of each rendering template, found once by loading every file.</summary>
+        private static readonly Dictionary<string, string> sTemplateFiles = new Dictionary<string, string>();
+
         private static RenderingTemplate FindTemplate(Page pPage, string pName)
         {
             if (pName == null) return null;
-            string folder = HttpContext.Current.Server.MapPath("/_controltemplates");
-            if (!Directory.Exists(folder)) return null;
-            foreach (string file in Directory.GetFiles(folder, "*.ascx"))
+            string file;
+            lock (sTemplateFiles)
             {
-                Control uc = pPage.LoadControl("/_controltemplates/" + Path.GetFileName(file));
-                RenderingTemplate found = uc.Controls.OfType<RenderingTemplate>().FirstOrDefault(t => t.ID == pName);
-                if (found != null) return found;
+                if (sTemplateFiles.Count == 0)
+                {
+                    string folder = HttpContext.Current.Server.MapPath("/_controltemplates");
+                    if (Directory.Exists(folder))
+                        foreach (string path in Directory.GetFiles(folder, "*.ascx").Select(f => "/_controltemplates/" + Path.GetFileName(f)))
+                            foreach (RenderingTemplate t in pPage.LoadControl(path).Controls.OfType<RenderingTemplate>())
+                                if (!sTemplateFiles.ContainsKey(t.ID)) sTemplateFiles[t.ID] = path;
+                }
+                if (!sTemplateFiles.TryGetValue(pName, out file)) return null;
             }
-            return null;
+            return pPage.LoadControl(file).Controls.OfType<RenderingTemplate>().First(t => t.ID == pName);
         }
 
         public virtual void UpdateFieldValueInItem()
@@ -305,9 +313,8 @@ namespace Microsoft.SharePoint.ApplicationPages.Administration
             IEnumerable<SPJobDefinition> jobs = SPFarm.Local.JobDefinitions;
             Func<string, string> chosen = id =>
             {
-                Microsoft.SharePoint.WebControls.ServiceSelector sel = null;
-                Control c = Page.Form == null ? null : FindIn(Page, id);
-                return c is ListControl ? ((ListControl)c).SelectedValue : null;
+                ListControl selector = Page.FindControl(id) as ListControl;
+                return selector == null ? null : selector.SelectedValue;
             };
             if (string.Equals(view, "Service", StringComparison.OrdinalIgnoreCase))
             {
@@ -323,8 +330,6 @@ namespace Microsoft.SharePoint.ApplicationPages.Administration
             {
                 j.Id,
                 j.Title,
-                j.Name,
-                DisplayName = j.Title,
                 EditUrl = "RunEditJobSharePoint.aspx?JobId=" + j.Id,
                 WebApplicationName = j.WebApplication == null ? "N/A" : j.WebApplication.Name,
                 ServiceName = j.Service == null ? "N/A" : j.Service.DisplayName,
@@ -332,17 +337,6 @@ namespace Microsoft.SharePoint.ApplicationPages.Administration
                 LastRunTime = j.LastRunTime == DateTime.MinValue ? "N/A" : j.LastRunTime.ToString(),
                 j.IsDisabled
             }).ToList();
-        }
-
-        private static Control FindIn(Control c, string pId)
-        {
-            if (c.ID == pId) return c;
-            foreach (Control child in c.Controls)
-            {
-                Control r = FindIn(child, pId);
-                if (r != null) return r;
-            }
-            return null;
         }
     }
 }
