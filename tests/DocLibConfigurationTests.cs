@@ -67,6 +67,8 @@ namespace Talnevan.Tests
             string value;
             string html = SelectInformes(site, out value);
             Assert.DoesNotContain("<option value=\"" + value + "\">Informes</option>", html.Substring(0, html.IndexOf("lstDocsToConfig")));
+            Assert.Matches("value=\"No\" checked=\"checked\"[^<]*<label for=\"docCheckOut_1\"", html);
+            Assert.DoesNotMatch("value=\"Yes\" checked=\"checked\"[^<]*<label for=\"docCheckOut_0\"", html);
             site.Post(Page, html, Choices(value, "Minor", "8", "2"));
             Assert.Equal("/_layouts/settings.aspx", site.LastUrl);
             Assert.Contains("title=\"Informes\" type=\"DocumentLibrary\" enableModeration=\"true\" enableMinorVersions=\"true\" enableVersioning=\"true\" draftVersionVisibility=\"Author\" forceCheckout=\"true\" majorVersionLimit=\"8\" majorWithMinorVersionsLimit=\"2\"", site.FarmText);
@@ -86,6 +88,7 @@ namespace Talnevan.Tests
             Assert.Matches("id=\"docVersion_2\" type=\"radio\" name=\"docVersion\" value=\"Minor\" checked=\"checked\"", html);
             Assert.Matches("id=\"docSecurity_2\" type=\"radio\" name=\"docSecurity\" value=\"Approver\" checked=\"checked\"", html);
             Assert.Matches("id=\"docCheckOut_0\" type=\"radio\" name=\"docCheckOut\" value=\"Yes\" checked=\"checked\"", html);
+            Assert.DoesNotMatch("value=\"No\" checked=\"checked\"[^<]*<label for=\"docCheckOut_1\"", html);
         }
 
         [Fact]

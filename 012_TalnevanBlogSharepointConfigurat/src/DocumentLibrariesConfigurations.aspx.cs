@@ -420,7 +420,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                 }
                 if (docLib.ForceCheckout)
                 {
-                    this.docCheckOut.Items[0].Selected = docLib.ForceCheckout;
+                    this.docCheckOut.SelectedIndex = 0;
                 }
             }
         }
