@@ -49,12 +49,23 @@ namespace Talnevan.Tests
         }
 
         [Fact]
-        public void AListWithoutTheMapContentTypeIsRefused()
+        public void TheListSetInTheToolPaneIsKeptAndOneWithoutTheContentTypeIsRefused()
         {
             var site = new WebSite();
-            string page = site.Post("/", site.Get("/"), new Dictionary<string, string> { { "MapList", "Vacia" }, { "ApplyMapList", "Apply" } });
+            string page = site.Post("/", site.Get("/"), new Dictionary<string, string> { { "MapList", "Miradores" }, { "ApplyMapList", "Apply" } });
+            Assert.Contains("<option value=\"1\">Siete Picos</option>", page);
+            Assert.DoesNotContain("Cibeles", page);
+
+            page = site.Get("/");
+            Assert.Contains("<option value=\"2\">Pe&#241;alara</option>", page);
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "1" }, { "__EVENTTARGET", List } });
+            Assert.Contains("AddPushpin(lVeLatLOng,'Siete Picos',", page);
+            Assert.Contains("lblDireccion\">Puerto de Navacerrada</span>", page);
+
+            page = site.Post("/", site.Get("/"), new Dictionary<string, string> { { "MapList", "Vacia" }, { "ApplyMapList", "Apply" } });
             Assert.Contains("The list Vacia hasn't associated the content type TalnevanVirtualEarthMap", page);
-            Assert.Contains("<option value=\"1\">Sol</option>", page);
+            Assert.Contains("<option value=\"1\">Siete Picos</option>", page);
+            Assert.Contains("<option value=\"1\">Siete Picos</option>", site.Get("/"));
         }
     }
 }

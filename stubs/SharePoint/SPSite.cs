@@ -56,6 +56,7 @@ namespace Microsoft.SharePoint
     {
         internal XElement X;
         private SPSite mSite;
+        private Hashtable mProperties;
 
         internal SPWeb(SPSite pSite, XElement pX) { mSite = pSite; X = pX; }
 
@@ -81,6 +82,30 @@ namespace Microsoft.SharePoint
         }
 
         public CultureInfo UICulture { get { return new CultureInfo((int)Language); } }
+
+        /// <summary>The web's property bag, kept as its Property elements; Update saves it.</summary>
+        public Hashtable AllProperties
+        {
+            get
+            {
+                if (mProperties == null)
+                {
+                    mProperties = new Hashtable();
+                    foreach (XElement p in X.Elements("Property")) mProperties[FarmStore.Get(p, "name")] = p.Value;
+                }
+                return mProperties;
+            }
+        }
+
+        public void Update()
+        {
+            if (mProperties != null)
+            {
+                X.Elements("Property").Remove();
+                foreach (DictionaryEntry p in mProperties) X.Add(new XElement("Property", new XAttribute("name", p.Key), p.Value));
+            }
+            FarmStore.Save();
+        }
 
         /// <summary>The sub webs: every user of the stand-in may see all of them.</summary>
         public SPWebCollection GetSubwebsForCurrentUser()

@@ -2,20 +2,30 @@
 <%@ Register TagPrefix="Search" Namespace="Talnevan.Blog.Search.UI.WebParts" Assembly="Talnevan.Blog.Search.UI.WebParts" %>
 <%@ Register TagPrefix="Map" Namespace="Talnevan.Blog.VirtualEarth.WSP" Assembly="Talnevan.Blog.VirtualEarth.WSP" %>
 <%-- Stand-in for a SharePoint web part page holding the project's three web parts. Its plain tool
-     pane sets the map web part's list name, showing the error when the web part refuses it. --%>
+     pane sets the map web part's list name, showing the error when the web part refuses it. As
+     SharePoint's shared personalization does, the applied name is kept with the site (in the root
+     web's property bag) and the web part is built with it on every request. --%>
 <script runat="server">
     protected void Page_Init(object sender, EventArgs e)
     {
+        Microsoft.SharePoint.SPWeb web = Microsoft.SharePoint.SPContext.Current.Web;
         string list = Request.Form["MapList"];
-        if (string.IsNullOrEmpty(list)) return;
         try
         {
+            if (web.AllProperties["MapList"] != null)
+                TalnevanBlogVirtualEarthWebPart.NombreLista = (string)web.AllProperties["MapList"];
+            if (string.IsNullOrEmpty(list)) return;
             TalnevanBlogVirtualEarthWebPart.NombreLista = list;
+            web.AllProperties["MapList"] = list;
+            web.Update();
         }
         catch (Exception ex)
         {
             ToolPaneError.Text = ex.Message;
+            return;
         }
+        // The page is built again with the kept setting, as on a later visit.
+        Response.Redirect(Request.RawUrl);
     }
 </script>
 <!DOCTYPE html>
