@@ -31,16 +31,16 @@ namespace Talnevan.Tests
             Assert.Contains("<td>blog</td>", html);
             Assert.DoesNotContain("<td>mapas</td>", html);
 
-            string reply = Callback(site, html, "addWord:|" + Svc + ":|" + App + ":|sharepoint");
+            string reply = Callback(site, html, "addWord:|" + Svc + ":|" + App + ":|jamón ibérico & queso");
             Assert.EndsWith(Svc + ":|Office SharePoint Server Search:|" + App + ":|Search Service Application", reply);
             html = Reload(site, html, Svc, App);
-            Assert.Contains("<td>sharepoint</td>", html);
-            Assert.Contains("phrase=\"sharepoint\"", site.FarmText);
+            Assert.Contains("<td>jamón ibérico & queso</td>", html);
+            Assert.Contains("phrase=\"jamón ibérico &amp; queso\"", site.FarmText);
 
             html = site.Post(Page, html, new Dictionary<string, string> { { "__EVENTTARGET", "lSpGridSuggestion" }, { "__EVENTARGUMENT", "Select$1" } });
             Callback(site, html, "deleteWord:|" + Svc + ":|" + App);
-            Assert.DoesNotContain("<td>sharepoint</td>", Reload(site, html, Svc, App));
-            Assert.DoesNotContain("phrase=\"sharepoint\"", site.FarmText);
+            Assert.DoesNotContain("jamón", Reload(site, html, Svc, App));
+            Assert.DoesNotContain("jamón", site.FarmText);
         }
 
         [Fact]

@@ -57,6 +57,7 @@ http {
     listen 127.0.0.1:$port;
     root $site;
     index default.aspx;
+    charset utf-8;
     client_max_body_size 20m;
     location / {
       include /etc/nginx/fastcgi_params;

@@ -7,10 +7,6 @@
         // Hands the phrase back to AddSuggestions.aspx, which sends it to the server.
         function AcceptNewWord() {
             var lPhrase = document.getElementById('txtNewWord').value;
-            if (lPhrase.length == 0) {
-                document.getElementById('newWordError').innerText = 'Type a phrase.';
-                return;
-            }
             if (window.opener && window.opener.AddWordSuggestion) {
                 window.opener.AddWordSuggestion(lPhrase);
             }
@@ -20,7 +16,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <p>Phrase: <input type="text" id="txtNewWord" /> <span id="newWordError" class="ms-error"></span></p>
+        <p>Phrase: <input type="text" id="txtNewWord" /></p>
         <p><input type="button" value="OK" onclick="AcceptNewWord()" /> <input type="button" value="Cancel" onclick="window.close()" /></p>
     </form>
 </body>

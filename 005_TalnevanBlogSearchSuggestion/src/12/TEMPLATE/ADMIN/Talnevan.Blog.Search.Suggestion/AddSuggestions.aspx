@@ -61,7 +61,7 @@
         <asp:HiddenField ID="mIdAppSelected" runat="server" />
         <SharePoint:SPGridView ID="lSpGridSuggestion" runat="server" AutoGenerateColumns="false" SelectedRowStyle-CssClass="ms-selectednav">
             <Columns>
-                <asp:BoundField DataField="Phrase" HeaderText="Always Suggest Phrases" />
+                <asp:BoundField DataField="Phrase" HeaderText="Always Suggest Phrases" HtmlEncode="false" />
                 <asp:CommandField ShowSelectButton="true" SelectText="Select" />
             </Columns>
         </SharePoint:SPGridView>
