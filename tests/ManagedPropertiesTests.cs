@@ -56,6 +56,32 @@ namespace Talnevan.Tests
         }
 
         [Fact]
+        public void TicksOnTwoGridPagesAreExportedAndExportOnTheErrorViewShowsTheErrors()
+        {
+            var site = new WebSite();
+            string more = "";
+            for (int i = 1; i <= 10; i++)
+                more += "<ManagedProperty name=\"Extra" + i + "\" pid=\"" + (10 + i) + "\" type=\"Text\"><Mapping propset=\"00130329-0000-0130-c000-000000131346\" name=\"ows_Title\" variantType=\"31\" /></ManagedProperty>";
+            string farm = site.FarmText;
+            File.WriteAllText(WebSite.FarmPath, farm.Replace("<ManagedProperty name=\"Size\" pid=\"4\" type=\"Integer\" />", more));
+            // Title ticked on page 1, then page 2, where Extra10 is ticked beside what the hidden field kept.
+            string html = site.Post(Page, site.Get(Page), new Dictionary<string, string> { { "propSelected", "0" }, { "__EVENTTARGET", "mList$mSpGridProperties" }, { "__EVENTARGUMENT", "Page$2" } });
+            Assert.Contains("<td>Extra10</td>", html);
+            string kept = Regex.Match(html, "name='propSelected'\\s+value='([^']*)'").Groups[1].Value;
+            var exported = new XmlDocument();
+            exported.LoadXml(site.Post(Page, html, new Dictionary<string, string> { { "propSelected", kept + ";11" }, { "__EVENTTARGET", "lkbExpImp" } }));
+            Assert.Equal(2, exported.SelectNodes("/ManagedProperties/MetadataProperty").Count);
+            Assert.NotNull(exported.SelectSingleNode("//MetadataProperty[@PropertyName='Title']"));
+            Assert.NotNull(exported.SelectSingleNode("//MetadataProperty[@PropertyName='Extra10']"));
+
+            // Author is mapped to a crawled property that the provider lacks: the error view, and Export there shows it again.
+            File.WriteAllText(WebSite.FarmPath, farm.Replace("<CrawledProperty category=\"Office\" propset=\"f29f85e0-4ff9-1068-ab91-08002b27b3d9\" name=\"Office:4\" variantType=\"31\" />", ""));
+            html = site.Get(Page);
+            Assert.Contains("<th>Crawled property</th>", html);
+            Assert.Contains("<th>Crawled property</th>", site.Post(Page, html, new Dictionary<string, string> { { "__EVENTTARGET", "lkbExpImp" } }));
+        }
+
+        [Fact]
         public void AFileOfNewPropertiesIsImportedAndProblemsAreListed()
         {
             var site = new WebSite();

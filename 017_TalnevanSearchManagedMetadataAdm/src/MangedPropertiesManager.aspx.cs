@@ -139,7 +139,6 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
                 }
                 else /// if exit form error, print the messeage errors.
                 {
-                    lDocProperties = mList.DocPropertiesToExport;
                     XmlDocument lDocWithErrrors = mList.PropWithErros;
                     LoadXMLCtoError(lDocWithErrrors);
                 }

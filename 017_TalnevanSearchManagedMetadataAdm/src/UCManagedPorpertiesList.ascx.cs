@@ -44,8 +44,7 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
         {
             get
             {
-                // DataSource is set only by BindDataGrid in the OK handler during this request;
-                // after an export error it is not set, and the cast result is null.
+                // DataSource is set only by BindDataGrid in the OK handler during this request.
                 DataSet lDt = (DataSet)mSpGridProperties.DataSource;
                 // The ticked properties come from the hidden propSelected form field, which the
                 // client side fills in.

@@ -17,7 +17,7 @@
         }
     });
 </script>
-<asp:Literal ID="propSelected" runat="server" />
+<asp:Literal ID="propSelected" runat="server" EnableViewState="false" />
 <div id="lError" runat="server" class="ms-error"></div>
 <asp:Xml ID="mXmlCtoProperties" runat="server" />
 <SharePoint:SPGridView ID="mSpGridProperties" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="10">
