@@ -62,16 +62,18 @@ namespace Talnevan.Tests
             post(new Dictionary<string, string> { { "__EVENTTARGET", "mnuTabs" }, { "__EVENTARGUMENT", "1" } });
             Assert.Contains("You must select the name of the Replacemnt", post(new Dictionary<string, string> { { "cmdDeleteReplacemntName.x", "1" }, { "cmdDeleteReplacemntName.y", "1" } }));
             post(new Dictionary<string, string> { { "txtNewReplacemntName", "MOSS" }, { "cmdNewReplacemntName.x", "1" }, { "cmdNewReplacemntName.y", "1" } });
-            post(new Dictionary<string, string> { { "lstReplacement", "MOSS" }, { "__EVENTTARGET", "lstReplacement" } });
-            post(new Dictionary<string, string> { { "lstReplacement", "MOSS" }, { "txtNewPattern", "SPS" }, { "cmdNewPattern.x", "1" }, { "cmdNewPattern.y", "1" } });
-            post(new Dictionary<string, string> { { "lstReplacement", "MOSS" }, { "txtNewSubstitution", "SharePoint Server" }, { "cmdNewSubstitution.x", "1" }, { "cmdNewSubstitution.y", "1" } });
-            post(new Dictionary<string, string> { { "lstReplacement", "NT5" }, { "cmdDeleteReplacemntName.x", "1" }, { "cmdDeleteReplacemntName.y", "1" } });
-            Assert.DoesNotContain("<option value=\"NT5\">", html);
+            post(new Dictionary<string, string> { { "lstReplacement", "NT5" }, { "__EVENTTARGET", "lstReplacement" } });
+            post(new Dictionary<string, string> { { "txtNewPattern", "W2K" }, { "cmdNewPattern.x", "1" }, { "cmdNewPattern.y", "1" } });
+            // The chosen replacement stays selected, so the next pattern and substitution go to it too.
+            post(new Dictionary<string, string> { { "txtNewPattern", "NT 5.0" }, { "cmdNewPattern.x", "1" }, { "cmdNewPattern.y", "1" } });
+            post(new Dictionary<string, string> { { "txtNewSubstitution", "Windows NT 5" }, { "cmdNewSubstitution.x", "1" }, { "cmdNewSubstitution.y", "1" } });
+            post(new Dictionary<string, string> { { "lstReplacement", "MOSS" }, { "cmdDeleteReplacemntName.x", "1" }, { "cmdDeleteReplacemntName.y", "1" } });
+            Assert.DoesNotContain("value=\"MOSS\"", html);
 
             post(new Dictionary<string, string> { { "cmdSave", "Save" } });
             string saved = File.ReadAllText(file);
             Assert.Contains("<diacritics_sensitive>1</diacritics_sensitive><expansion><sub>car</sub><sub>automobile</sub></expansion>" +
-                "<replacement><pat>MOSS</pat><pat>SPS</pat><sub>SharePoint Server</sub></replacement></thesaurus>", saved);
+                "<replacement><pat>NT5</pat><pat>W2K</pat><pat>NT 5.0</pat><sub>Windows 2000</sub><sub>Windows NT 5</sub></replacement></thesaurus>", saved);
             Assert.Contains("<Service name=\"OSearch\" status=\"Running\" />", site.FarmText);
         }
 

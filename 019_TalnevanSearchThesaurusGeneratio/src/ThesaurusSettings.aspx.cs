@@ -747,7 +747,7 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
                        txtNewPattern.Focus();
                        // This refreshes both lists from the model after the pattern is added.
                        LoadRepPatternAndSubstitution(mNewPattern);
-                       lstReplacement.SelectedIndex = lstReplacement.Items.Count - 1;
+                       lstPattern.SelectedIndex = lstPattern.Items.Count - 1;
                    }
                    catch (ExceptioinReplacementTs ex)
                    {
