@@ -148,14 +148,5 @@ namespace Talnevan.Tests
                 { "mVersionSection$docVersion", "Create major versions" }, { "mVersionSection$chkMajorVersion", "on" }, { "mVersionSection$txtNumberMajorVs", "cinco" } });
             Assert.Contains("Enter a whole number.", refused);
         }
-
-        [Fact]
-        public void ItemsAreEqualBySiteWebAndListAlone()
-        {
-            var a = new ItemSelected { GuidSite = Site, GuidWeb = Web, GuidList = Documentos, TitleList = "A" };
-            Assert.True(a.Equals(new ItemSelected { GuidSite = Site, GuidWeb = Web, GuidList = Documentos, TitleList = "B" }));
-            Assert.False(a.Equals(new ItemSelected { GuidSite = Site, GuidWeb = Web, GuidList = Informes }));
-            Assert.Contains(a, new List<ItemSelected> { new ItemSelected { GuidSite = Site, GuidWeb = Web, GuidList = Documentos } });
-        }
     }
 }

@@ -235,10 +235,8 @@ namespace Talnevan.Blog.Search.Engine
                 // The leading space keeps the filter apart from the WHERE that ends mQuerySql.
                 // With scope Blogs and text O'Brien the query ends: WHERE "scope"='Blogs' AND
                 // FREETEXT('O''Brien').
-                strFiltro += " \"scope\"='" + EscaparComillas(mAmbito) + "' AND";
+                strFiltro += " \"scope\"='" + EscaparComillas(mAmbito) + "' AND ";
             }
-            // The leading space keeps FREETEXT apart from the AND, or from the WHERE when no
-            // scope is given: WHERE FREETEXT('ventas').
             strFiltro += " FREETEXT('" + EscaparComillas(mTxtBusqueda) + "')";
 
             return mQuerySql + strFiltro;

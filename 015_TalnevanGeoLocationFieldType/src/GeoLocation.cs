@@ -47,16 +47,16 @@ namespace Talnevan.GeoLocation.FieldType
     {
       get
       {
-        BaseFieldControl lControl = new GeoLocationFieldType(this);
-        lControl.FieldName = this.InternalName;
-        return lControl;
+        BaseFieldControl control = new GeoLocationFieldType(this);
+        control.FieldName = this.InternalName;
+        return control;
       }
     }
 
     private string ObtenerPropiedad(string pNombre)
     {
-      object lValor = this.GetCustomProperty(pNombre);
-      return lValor == null ? string.Empty : lValor.ToString();
+      object valor = this.GetCustomProperty(pNombre);
+      return valor == null ? string.Empty : valor.ToString();
     }
   }
 }

@@ -167,6 +167,21 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
             LoadReplacements(mXmlTsToModify.SelectNodes("/XML/thesaurus/replacement"));
         }
 
+        private void InitializateThesaurusTest()
+        {
+            using (SPSite siteColl = new SPSite("http://sharepoint.example:970/ssp/admin/"))
+            {
+                msearchContext = SearchContext.GetContext(siteColl);
+                mOfficeServerPath = Utilities.GetPathOfficeServerApplication();
+                mPathTsServer = mOfficeServerPath + msearchContext.Name + @"\config\";
+
+                mXmlTsOriginal = tsUtility.GetTsFileSelected(mPathTsServer + mTsFileSelected.File);
+                mXmlTsToModify = Utilities.RemoveCommentsXml(tsUtility.GetTsFileSelected(mPathTsServer + mTsFileSelected.File));
+
+                LoadSynonyms(mXmlTsToModify.SelectNodes("/XML/thesaurus/expansion"));
+                LoadReplacements(mXmlTsToModify.SelectNodes("/XML/thesaurus/replacement"));
+            }
+        }
         /// <summary>
         /// Load Synonyms
         /// </summary>

@@ -12,21 +12,20 @@ namespace System.Data.OleDb
         public OleDbException(string message, Exception inner) : base(message, inner) { }
     }
 
-    public sealed class OleDbConnection : IDisposable
+    public sealed class OleDbConnection
     {
         internal SqliteConnection Inner;
+        private readonly string mConnectionString;
 
         public OleDbConnection(string connectionString)
         {
-            ConnectionString = connectionString;
+            mConnectionString = connectionString;
         }
-
-        public string ConnectionString { get; private set; }
 
         /// <summary>Opens the database file named by Data Source; a missing file or a string without one fails.</summary>
         public void Open()
         {
-            Match m = Regex.Match(ConnectionString ?? string.Empty, @"(?:^|;)\s*Data Source\s*=\s*(?<file>[^;]+)", RegexOptions.IgnoreCase);
+            Match m = Regex.Match(mConnectionString ?? string.Empty, @"(?:^|;)\s*Data Source\s*=\s*(?<file>[^;]+)", RegexOptions.IgnoreCase);
             if (!m.Success) throw new OleDbException("The connection string names no Data Source.", null);
             try
             {
@@ -44,28 +43,25 @@ namespace System.Data.OleDb
         {
             if (Inner != null) Inner.Close();
         }
-
-        public void Dispose() { Close(); }
     }
 
-    public sealed class OleDbCommand : IDisposable
+    public sealed class OleDbCommand
     {
         private OleDbConnection mConnection;
+        private readonly string mCommandText;
 
         public OleDbCommand(string cmdText, OleDbConnection connection)
         {
-            CommandText = cmdText;
+            mCommandText = cmdText;
             mConnection = connection;
         }
-
-        public string CommandText { get; set; }
 
         public OleDbDataReader ExecuteReader()
         {
             if (mConnection == null || mConnection.Inner == null) throw new InvalidOperationException("ExecuteReader requires an open connection.");
             try
             {
-                SqliteCommand cmd = new SqliteCommand(CommandText, mConnection.Inner);
+                SqliteCommand cmd = new SqliteCommand(mCommandText, mConnection.Inner);
                 return new OleDbDataReader(cmd.ExecuteReader());
             }
             catch (SqliteException ex)
@@ -73,11 +69,9 @@ namespace System.Data.OleDb
                 throw new OleDbException(ex.Message, ex);
             }
         }
-
-        public void Dispose() { }
     }
 
-    public sealed class OleDbDataReader : IDisposable
+    public sealed class OleDbDataReader
     {
         private SqliteDataReader mReader;
 
@@ -94,6 +88,5 @@ namespace System.Data.OleDb
         }
 
         public void Close() { mReader.Close(); }
-        public void Dispose() { Close(); }
     }
 }

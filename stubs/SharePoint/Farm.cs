@@ -95,15 +95,7 @@ namespace Microsoft.SharePoint
 
         internal static Guid GetId(XElement e)
         {
-            string v = Get(e, "id");
-            if (v == null)
-            {
-                // Objects written by hand without an id get one the first time they are read.
-                v = Guid.NewGuid().ToString();
-                e.SetAttributeValue("id", v);
-                Save();
-            }
-            return new Guid(v);
+            return new Guid(Get(e, "id"));
         }
 
         internal static void Set(XElement e, string pName, object pValue)

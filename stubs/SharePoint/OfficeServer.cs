@@ -68,7 +68,7 @@ namespace Microsoft.Office.Server
 namespace Microsoft.Office.Server.Search.Query
 {
     [Flags]
-    public enum ResultType { None = 0, RelevantResults = 1, SpecialTermResults = 2, HighConfidenceResults = 4, DefinitionResults = 8 }
+    public enum ResultType { None = 0, RelevantResults = 1 }
 
     public class QueryMalformedException : Exception
     {
@@ -83,7 +83,6 @@ namespace Microsoft.Office.Server.Search.Query
 
         public string QueryText { get; set; }
         public ResultType ResultTypes { get; set; }
-        public int RowLimit { get; set; } = 100;
 
         internal static readonly string[] Columns = { "WorkId", "Rank", "Title", "Author", "Size", "Path", "Description", "Write" };
 
@@ -113,7 +112,7 @@ namespace Microsoft.Office.Server.Search.Query
                 .Where(d => pScope == null || string.Equals(FarmStore.Get(d, "scope"), pScope, StringComparison.OrdinalIgnoreCase))
                 .Select(d => new { Doc = d, Hits = Hits(d, pWords) })
                 .Where(r => pAllWords ? r.Hits == pWords.Length : r.Hits > 0)
-                .OrderByDescending(r => r.Hits).Take(RowLimit);
+                .OrderByDescending(r => r.Hits);
             foreach (var r in found)
                 table.Rows.Add(pColumns.Select(c => c == "Rank" ? (object)(long)(r.Hits * 1000 / pWords.Length) : Column(r.Doc, c)).ToArray());
             return new ResultTableCollection(new ResultTable(table));
@@ -330,7 +329,6 @@ namespace Microsoft.Office.Server.Search.Administration
         internal LanguageResourcePhrase(XElement x) { X = x; }
 
         public string Phrase { get { return FarmStore.Get(X, "phrase"); } }
-        public string MappedPhrase { get { return FarmStore.Get(X, "mappedPhrase", string.Empty); } }
 
         public void Delete()
         {

@@ -46,7 +46,7 @@ namespace Microsoft.SharePoint.Administration
             }
         }
         public virtual Guid Id { get { return FarmStore.GetId(X); } }
-        public virtual string Name { get { return FarmStore.Get(X, "name"); } set { FarmStore.Set(X, "name", value); } }
+        public virtual string Name { get { return FarmStore.Get(X, "name"); } }
         public virtual string DisplayName { get { return FarmStore.Get(X, "displayName", Name); } }
 
         private IEnumerable<FieldInfo> PersistedFields
@@ -85,9 +85,6 @@ namespace Microsoft.SharePoint.Administration
             switch (x.Name.LocalName)
             {
                 case "Job": return new SPJobDefinition(x);
-                case "Solution": return new SPSolution(x);
-                case "WebApplication": return new SPWebApplication(x);
-                case "Service": return SPService.Wrap(x);
                 case "PersistedObject":
                     SPPersistedObject o = (SPPersistedObject)Activator.CreateInstance(Type.GetType(FarmStore.Get(x, "type"), true));
                     o.X = x;
@@ -143,7 +140,7 @@ namespace Microsoft.SharePoint.Administration
 
     public enum SPSolutionOperationResult { NoOperationPerformed = 0, DeploymentSucceeded = 1, DeploymentFailedFileCopy = 2, DeploymentFailedFeatureInstall = 3, DeploymentFailedCabExtraction = 4, DeploymentWarningsOccurred = 5 }
 
-    public class SPSolutionCollection : IEnumerable
+    public class SPSolutionCollection
     {
         private XElement Store { get { return FarmStore.Section("Solutions"); } }
 
@@ -189,11 +186,6 @@ namespace Microsoft.SharePoint.Administration
                 return x == null ? null : new SPSolution(x);
             }
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return Store.Elements("Solution").Select(s => new SPSolution(s)).ToList().GetEnumerator();
-        }
     }
 
     public class SPSolution : SPPersistedObject
@@ -203,9 +195,10 @@ namespace Microsoft.SharePoint.Administration
         public bool ContainsWebApplicationResource { get { return FarmStore.GetBool(Fresh, "containsWebApplicationResource"); } }
         public bool Deployed { get { return FarmStore.GetBool(Fresh, "deployed"); } }
 
+        /// <summary>Named only by the installers' uncalled CheckRetraction: the stand-in records no result.</summary>
         public SPSolutionOperationResult LastOperationResult
         {
-            get { return (SPSolutionOperationResult)Enum.Parse(typeof(SPSolutionOperationResult), FarmStore.Get(Fresh, "lastOperationResult", "NoOperationPerformed")); }
+            get { return SPSolutionOperationResult.NoOperationPerformed; }
         }
 
         public Collection<SPWebApplication> DeployedWebApplications
@@ -261,7 +254,6 @@ namespace Microsoft.SharePoint.Administration
                 {
                     sol.Elements("DeployedTo").Where(d => all || apps.Contains(FarmStore.Get(d, "webApplication"))).Remove();
                     if (!sol.Elements("DeployedTo").Any()) FarmStore.Set(sol, "deployed", false);
-                    FarmStore.Set(sol, "lastOperationResult", "DeploymentSucceeded");
                 }
                 else
                 {
@@ -270,19 +262,12 @@ namespace Microsoft.SharePoint.Administration
                     foreach (string app in apps.Where(a => !sol.Elements("DeployedTo").Any(d => FarmStore.Get(d, "webApplication") == a)))
                         sol.Add(new XElement("DeployedTo", new XAttribute("webApplication", app)));
                     FarmStore.Set(sol, "deployed", true);
-                    FarmStore.Set(sol, "lastOperationResult", "DeploymentSucceeded");
                 }
                 job.Remove();
                 ran++;
             }
             FarmStore.Save();
             return ran;
-        }
-
-        public override void Delete()
-        {
-            if (Deployed) throw new SPException("The solution \"" + Name + "\" is deployed and cannot be removed.");
-            base.Delete();
         }
     }
 

@@ -34,7 +34,7 @@ namespace Microsoft.SharePoint
         }
 
         public string InternalName { get { return FarmStore.Get(X, "name"); } }
-        public string Title { get { return FarmStore.Get(X, "title", InternalName); } set { FarmStore.Set(X, "title", value); } }
+        public string Title { get { return FarmStore.Get(X, "title", InternalName); } }
         public string TypeAsString { get { return FarmStore.Get(X, "type"); } }
         public bool Required { get { return FarmStore.GetBool(X, "required"); } set { FarmStore.Set(X, "required", value); } }
 

@@ -44,11 +44,6 @@ namespace Microsoft.SharePoint
         public SPWebCollection AllWebs { get { return new SPWebCollection(this, X.Descendants("Web")); } }
         public SPWebApplication WebApplication { get { return new SPWebApplication(X.Parent); } }
 
-        public SPWeb OpenWeb()
-        {
-            return RootWeb;
-        }
-
         public void Dispose() { }
     }
 
@@ -61,7 +56,7 @@ namespace Microsoft.SharePoint
         internal SPWeb(SPSite pSite, XElement pX) { mSite = pSite; X = pX; }
 
         public Guid ID { get { return FarmStore.GetId(X); } }
-        public string Title { get { return FarmStore.Get(X, "title", string.Empty); } set { FarmStore.Set(X, "title", value); } }
+        public string Title { get { return FarmStore.Get(X, "title", string.Empty); } }
 
         public string Url
         {
@@ -124,8 +119,6 @@ namespace Microsoft.SharePoint
 
         internal SPWebCollection(SPSite pSite, IEnumerable<XElement> pWebs) { mSite = pSite; mWebs = pWebs.ToList(); }
 
-        public int Count { get { return mWebs.Count; } }
-
         public SPWeb this[Guid id]
         {
             get
@@ -135,8 +128,6 @@ namespace Microsoft.SharePoint
                 return new SPWeb(mSite, x);
             }
         }
-
-        public SPWeb this[int index] { get { return new SPWeb(mSite, mWebs[index]); } }
 
         public IEnumerator GetEnumerator()
         {
@@ -217,8 +208,6 @@ namespace Microsoft.SharePoint
         internal SPListCollection(SPWeb pWeb) { mWeb = pWeb; }
 
         private IEnumerable<XElement> Lists { get { return mWeb.X.Elements("List"); } }
-
-        public int Count { get { return Lists.Count(); } }
 
         public SPList this[string title]
         {

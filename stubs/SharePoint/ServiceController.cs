@@ -45,7 +45,6 @@ namespace System.ServiceProcess
         }
 
         public void Refresh() { }
-        public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout) { }
         public void Dispose() { }
     }
 }

@@ -9,7 +9,7 @@ using System.Xml.Linq;
 namespace Microsoft.SharePoint.Utilities
 {
     [Flags]
-    public enum SPRedirectFlags { Default = 0, CheckUrl = 1, Trusted = 2, RelativeToLayoutsPage = 4, UseSource = 8, RelativeToLocalizedLayoutsPage = 16, DoNotEncodeUrl = 32, Static = 64, DoNotEndResponse = 128 }
+    public enum SPRedirectFlags { Default = 0, CheckUrl = 1, Trusted = 2, RelativeToLayoutsPage = 4, UseSource = 8, RelativeToLocalizedLayoutsPage = 16, DoNotEncodeUrl = 32, Static = 64 }
 
     public static class SPUtility
     {
@@ -28,12 +28,9 @@ namespace Microsoft.SharePoint.Utilities
         {
             if (source == null || !source.StartsWith("$Resources:")) return source;
             string key = source.Substring("$Resources:".Length);
-            string file = defaultResourceFile;
-            int comma = key.IndexOf(',');
-            if (comma >= 0) { file = key.Substring(0, comma); key = key.Substring(comma + 1); }
             string folder = GetGenericSetupPath("Resources");
             System.Globalization.CultureInfo culture = new System.Globalization.CultureInfo((int)language);
-            foreach (string name in new[] { file + "." + culture.Name, file + "." + culture.TwoLetterISOLanguageName, file })
+            foreach (string name in new[] { defaultResourceFile + "." + culture.Name, defaultResourceFile + "." + culture.TwoLetterISOLanguageName, defaultResourceFile })
             {
                 string path = Path.Combine(folder, name + ".resx");
                 if (!File.Exists(path)) continue;
@@ -46,7 +43,7 @@ namespace Microsoft.SharePoint.Utilities
         public static void Redirect(string url, SPRedirectFlags flags, HttpContext context)
         {
             if ((flags & SPRedirectFlags.RelativeToLayoutsPage) != 0 && !url.StartsWith("/")) url = "/_layouts/" + url;
-            context.Response.Redirect(url, (flags & SPRedirectFlags.DoNotEndResponse) == 0);
+            context.Response.Redirect(url);
         }
     }
 

@@ -52,7 +52,7 @@ namespace Microsoft.SharePoint.WebControls
         }
     }
 
-    /// <summary>Picks one of the farm's services; the choice is the Service query parameter.</summary>
+    /// <summary>Picks one of the farm's services; the choice is the drop-down's selected item.</summary>
     public class ServiceSelector : DropDownList
     {
         protected override void OnInit(EventArgs e)
@@ -85,8 +85,6 @@ namespace Microsoft.SharePoint.WebControls
     /// <summary>The ribbon: present only where a page's markup places one.</summary>
     public class SPRibbon : Control
     {
-        private readonly List<string> mTabs = new List<string>();
-
         public static SPRibbon GetCurrent(Page page)
         {
             return FindIn(page);
@@ -104,16 +102,15 @@ namespace Microsoft.SharePoint.WebControls
         }
 
         public bool CommandUIVisible { get; set; }
-        public string InitialTabId { get; private set; }
-        public void MakeTabAvailable(string tabId) { mTabs.Add(tabId); }
+        public void MakeTabAvailable(string tabId) { }
         public void MakeContextualGroupInitiallyVisible(string contextualGroupId, string contextualGroupCommand) { }
-        public void SetInitialTabId(string tabId, string tabCommand) { InitialTabId = tabId; }
+        public void SetInitialTabId(string tabId, string tabCommand) { }
 
         /// <summary>The tab's commands (the ribbon's child markup), once the page made the ribbon visible.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
             if (!CommandUIVisible) return;
-            writer.Write("<div class=\"ms-ribbon\" data-tabs=\"" + HttpUtility.HtmlAttributeEncode(string.Join(" ", mTabs)) + "\" data-initial-tab=\"" + HttpUtility.HtmlAttributeEncode(InitialTabId) + "\">");
+            writer.Write("<div class=\"ms-ribbon\">");
             RenderChildren(writer);
             writer.Write("</div>");
         }
@@ -364,13 +361,8 @@ namespace Microsoft.SharePoint.Portal.Search.Admin
 
 namespace Microsoft.SharePoint.Security
 {
-    /// <summary>Code access permission of the SharePoint object model; the stand-in demands nothing.</summary>
-    public sealed class SharePointPermissionAttribute : System.Security.Permissions.CodeAccessSecurityAttribute
-    {
-        public SharePointPermissionAttribute(System.Security.Permissions.SecurityAction action) : base(action) { }
-        public bool ObjectModel { get; set; }
-        public override System.Security.IPermission CreatePermission() { return null; }
-    }
+    /// <summary>Code access permission of the SharePoint object model: the parts import only its namespace.</summary>
+    public sealed class SharePointPermissionAttribute : System.Attribute { }
 }
 
 namespace Microsoft.SharePoint.Workflow

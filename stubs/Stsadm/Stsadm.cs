@@ -75,7 +75,6 @@ namespace Stsadm
             if (!File.Exists(file)) throw new FileNotFoundException("Failed to find the XML file at location '" + file + "'.");
             XElement feature = XDocument.Load(file).Root;
             SPSite site = new SPSite(pOptions["url"]);
-            object parent = string.Equals((string)feature.Attribute("Scope"), "Web", StringComparison.OrdinalIgnoreCase) ? (object)site.OpenWeb() : site;
             string assembly = (string)feature.Attribute("ReceiverAssembly");
             if (assembly == null) return;
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
@@ -85,7 +84,7 @@ namespace Stsadm
             };
             Type type = Assembly.Load(assembly).GetType((string)feature.Attribute("ReceiverClass"), true);
             SPFeatureReceiver receiver = (SPFeatureReceiver)Activator.CreateInstance(type);
-            SPFeatureReceiverProperties properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = parent } };
+            SPFeatureReceiverProperties properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = site } };
             if (pActivate) receiver.FeatureActivated(properties);
             else receiver.FeatureDeactivating(properties);
         }

@@ -6,12 +6,12 @@ using Microsoft.SharePoint.Utilities;
 namespace Talnevan.GeoLocation.CommunLibrary
 {
   /// <summary>
-  /// Textos localizados del tipo de campo y formato numerico de la cultura actual.
+  /// Localized texts of the field type and the number format of the current culture.
   /// </summary>
   public class Idioma
   {
     /// <summary>
-    /// Texto de la clave en el fichero de recursos Talnevan.GeoLocation para la cultura de la web.
+    /// Text of the key in the Talnevan.GeoLocation resource file, for the web's culture.
     /// </summary>
     public static string GetString(string pClave)
     {
@@ -19,7 +19,7 @@ namespace Talnevan.GeoLocation.CommunLibrary
     }
 
     /// <summary>
-    /// Separador decimal de la cultura actual.
+    /// Decimal separator of the current culture.
     /// </summary>
     public static string GetDecimalSeparator()
     {

@@ -5,22 +5,22 @@ using Microsoft.SharePoint;
 namespace Talnevan.GeoLocation.CommunLibrary
 {
   /// <summary>
-  /// Acceso a los datos de SharePoint que usa el tipo de campo.
+  /// Access to the SharePoint data that the field type uses.
   /// </summary>
   public class SharepointUtility
   {
     /// <summary>
-    /// Urls de las imagenes de la biblioteca de imagenes de la web actual con ese nombre.
+    /// Urls of the images in the picture library of that name in the current web.
     /// </summary>
     public static List<string> ObtenerImagenes(string pNombreBiblioteca)
     {
-      List<string> lImagenes = new List<string>();
-      SPList lBiblioteca = SPContext.Current.Web.Lists[pNombreBiblioteca];
-      foreach (SPListItem lImagen in lBiblioteca.Items)
+      List<string> imagenes = new List<string>();
+      SPList biblioteca = SPContext.Current.Web.Lists[pNombreBiblioteca];
+      foreach (SPListItem imagen in biblioteca.Items)
       {
-        lImagenes.Add(lImagen["FileRef"].ToString());
+        imagenes.Add(imagen["FileRef"].ToString());
       }
-      return lImagenes;
+      return imagenes;
     }
   }
 }
