@@ -25,6 +25,8 @@ namespace Talnevan.Tests
             Assert.Contains("value=\"40.4\"", html);
             Assert.True(html.IndexOf("/testimg/dos.png") < html.IndexOf("markerA.png"));
             Assert.Contains("dd-end.png", html);
+            // A window.onload the page already had is called before the map is set up.
+            Assert.Contains("old_load();", html);
 
             html = site.Post(Form, html, new Dictionary<string, string> {
                 { Name(html, "hdnMarker"), "true" }, { Name(html, "hdnLatitud"), "41.38" }, { Name(html, "hdnLongitud"), "2.17" },
@@ -49,6 +51,9 @@ namespace Talnevan.Tests
 
             string empty = site.Get(Form + "&ID=1&Mode=Display");
             Assert.DoesNotContain("map_canvas", empty);
+            string blank = site.Get(Form + "&ID=2&Mode=Display");
+            Assert.Contains("Lugares: Display item 2", blank);
+            Assert.DoesNotContain("map_canvas", blank);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using Talnevan.Blog.VirtualEarth.DataMap;
 using Xunit;
 
@@ -27,14 +29,23 @@ namespace Talnevan.Tests
             Assert.Contains("<option value=\"2\">Cibeles</option>", page);
 
             page = site.Post("/", page, new Dictionary<string, string> { { List, "1" }, { "__EVENTTARGET", List } });
-            Assert.Contains("function LoadMapa(){var lVeLatLOng = new VELatLong(40.4168, -3.7038);GetMap(lVeLatLOng,5);AddPushpin(lVeLatLOng,'Sol','\\u003cb\\u003eDirección 1: \\u003c/b\\u003ePuerta del Sol\\u003cbr/\\u003e\\u003cb\\u003eTelefono: \\u003c/b\\u003e911\\u003cbr/\\u003e');};", page);
+            Assert.Contains("function LoadMapa(){var lVeLatLOng = new VELatLong(parseFloat('40.4168'), parseFloat('-3.7038'));GetMap(lVeLatLOng,5);AddPushpin(lVeLatLOng,'Sol','\\u003cb\\u003eDirección 1: \\u003c/b\\u003ePuerta del Sol\\u003cbr/\\u003e\\u003cb\\u003eTelefono: \\u003c/b\\u003e911\\u003cbr/\\u003e');};", page);
             Assert.Contains("lblDireccion\">Puerta del Sol</span>", page);
 
-            // A point without an address keeps the label; "Select a point" clears it.
+            // A latitude written in degrees stays inside its literal; a point without an address
+            // clears the label, and so does "Select a point".
             page = site.Post("/", page, new Dictionary<string, string> { { List, "3" }, { "__EVENTTARGET", List } });
+            Assert.Contains("new VELatLong(parseFloat('40°24\\u002755\\\"N'), parseFloat('-3.6844'))", page);
             Assert.Contains("AddPushpin(lVeLatLOng,'Retiro','')", page);
-            Assert.Contains("lblDireccion\">Puerta del Sol</span>", page);
+            Assert.Contains("lblDireccion\"></span>", page);
             page = site.Post("/", page, new Dictionary<string, string> { { List, "Select a point" }, { "__EVENTTARGET", List } });
+            Assert.DoesNotContain("function LoadMapa", page);
+            Assert.Contains("lblDireccion\"></span>", page);
+
+            // A point deleted after the list was filled gets no map and no address.
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "1" }, { "__EVENTTARGET", List } });
+            File.WriteAllText(WebSite.FarmPath, Regex.Replace(site.FarmText, "<Item id=\"2\">\\s*<Value name=\"NamePoint\">Cibeles.*?</Item>", "", RegexOptions.Singleline));
+            page = site.Post("/", page, new Dictionary<string, string> { { List, "2" }, { "__EVENTTARGET", List } });
             Assert.DoesNotContain("function LoadMapa", page);
             Assert.Contains("lblDireccion\"></span>", page);
         }

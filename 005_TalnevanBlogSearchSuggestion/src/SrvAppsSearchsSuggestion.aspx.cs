@@ -44,9 +44,12 @@ namespace Talnevan.Blog.Search.Suggestion
                 LoadSerachService();
 
                 // The grid starts on the first search service in the farm, matching the first
-                // dropdown entry; with none present this is null and the next line throws.
+                // dropdown entry; with none present the grid is bound to nothing and stays empty.
                 mSearchSvcSelected = mFarm.Services.OfType<SearchService>().FirstOrDefault();
-                mListSearchApps = mSearchSvcSelected.SearchApplications.OfType<SearchServiceApplication>();
+                if (mSearchSvcSelected != null)
+                {
+                    mListSearchApps = mSearchSvcSelected.SearchApplications.OfType<SearchServiceApplication>();
+                }
 
                 LoadGrid();
             }

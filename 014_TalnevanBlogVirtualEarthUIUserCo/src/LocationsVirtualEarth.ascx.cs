@@ -25,7 +25,7 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
         ///     Define el script de configuración del centro del mapa y el punto que se mostrará en el  mapa.
         /// </summary>
         private string mScriptMapa =
-            "function LoadMapa(){var lVeLatLOng = new VELatLong({0}, {1});GetMap(lVeLatLOng,{2});AddPushpin(lVeLatLOng,'{3}','{4}');};";
+            "function LoadMapa(){var lVeLatLOng = new VELatLong(parseFloat('{0}'), parseFloat('{1}'));GetMap(lVeLatLOng,{2});AddPushpin(lVeLatLOng,'{3}','{4}');};";
 
         private string mNombreLista = string.Empty;
 
@@ -74,15 +74,22 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
                 // by NombreLista.
                 var lElemento = Fachada.GetHPuntoMapaPorId(lIdMapa.ToString(), mNombreLista);
 
-                //Le pasa el punto a la función que arma el punto.
-                Page.ClientScript.RegisterClientScriptBlock(GetType(), "MapaVirtualEarth", ArmarPuntoParaMapa(lElemento),
-                    true);
+                // A point deleted since the list was filled is not found: it gets no map script.
+                if (lElemento != null)
+                {
+                    //Le pasa el punto a la función que arma el punto.
+                    Page.ClientScript.RegisterClientScriptBlock(GetType(), "MapaVirtualEarth", ArmarPuntoParaMapa(lElemento),
+                        true);
+                }
 
-                // When the chosen point has no address, the label keeps whatever text it had
-                // before.
-                if (!lElemento.Direccion1.Equals(string.Empty))
+                // A point without an address, or not found, clears the previous point's address.
+                if (lElemento != null && !lElemento.Direccion1.Equals(string.Empty))
                 {
                     lblDireccion.Text = HttpUtility.HtmlEncode(lElemento.Direccion1);
+                }
+                else
+                {
+                    lblDireccion.Text = string.Empty;
                 }
             }
             else
@@ -133,11 +140,10 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
             // When pElemento is null, the template goes back with its placeholders still in it.
             if (pElemento != null)
             {
-                // Formatting with the en-US culture forces a dot as the decimal separator. Under a
-                // comma culture, 40.5 would come out as "40,5" and split into two arguments inside
-                // VELatLong(...).
-                lCadenaParaScript = lCadenaParaScript.Replace("{0}", pElemento.Latitud.ToString(infoProvider));
-                lCadenaParaScript = lCadenaParaScript.Replace("{1}", pElemento.Longitud.ToString(infoProvider));
+                // The coordinates are the list's text. JavaScript-encoded inside quoted literals
+                // they can't end the script, and parseFloat turns them into numbers.
+                lCadenaParaScript = lCadenaParaScript.Replace("{0}", HttpUtility.JavaScriptStringEncode(pElemento.Latitud.ToString(infoProvider)));
+                lCadenaParaScript = lCadenaParaScript.Replace("{1}", HttpUtility.JavaScriptStringEncode(pElemento.Longitud.ToString(infoProvider)));
                 // This is the fixed zoom level passed to GetMap for every point.
                 lCadenaParaScript = lCadenaParaScript.Replace("{2}", "5");
                 // The name is HTML-encoded because the pin shows it as markup. The result is then

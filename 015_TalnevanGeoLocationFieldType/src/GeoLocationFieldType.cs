@@ -118,7 +118,7 @@ namespace Talnevan.GeoLocation.FieldType
 var old_load = window.onload;
 window.onload = function() {
 if (typeof old_load !== 'undefined' && old_load != null)
-    eval(old_load);
+    old_load();
 var contexto = Talnevan.GeoLocation.Contexto;
 contexto.mapContainer = document.getElementById('DIV_ID');
 contexto.latitud = document.getElementById('TXT_LATITUD_ID');
@@ -147,7 +147,7 @@ Talnevan.GeoLocation.f.Inicializar();
 var old_load = window.onload;
 window.onload = function() {
 if (typeof old_load !== 'undefined' && old_load != null)
-    eval(old_load);
+    old_load();
 var contexto = Talnevan.GeoLocation.Contexto;
 contexto.mapContainer = document.getElementById('DIV_ID');
 contexto.latitud = 'LATITUD_VALUE';
@@ -237,7 +237,7 @@ Talnevan.GeoLocation.f.Inicializar();
       img.Attributes.Add("align", "absmiddle");
       img.Attributes.Add("alt", Idioma.GetString("GeoLocationFieldType_DeleteMarker"));
       img.Style.Add("border-width", "0px");
-      img.Attributes.Add("src", "_layouts/images/delitem.gif");
+      img.Attributes.Add("src", "/_layouts/images/delitem.gif");
       img.Style.Add("cursor", "pointer");
       img.Attributes.Add("onclick", "javascript:Talnevan.GeoLocation.f.BorrarMarcador();");
       newCell.Controls.Add(img);
@@ -669,8 +669,9 @@ Talnevan.GeoLocation.f.Inicializar();
     protected override void RenderFieldForDisplay(HtmlTextWriter output)
     {
       // The map script and container are written inline here instead of registered, so they appear
-      // where the field renders.
-      if (this.ItemFieldValue != null)
+      // where the field renders. Without a stored value (null or empty) CreateChildControls built
+      // no map container, and the base control renders the field.
+      if (this.mDiv != null)
       {
         output.Write(this.mGoogleKeyScript);
         output.Write(@"<script src=""/_layouts/Talnevan.GeoLocation/Talnevan.GeoLocation.GoogleMaps.DisplayMode.js"" type=""text/javascript""></script>");

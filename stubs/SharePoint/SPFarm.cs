@@ -138,7 +138,7 @@ namespace Microsoft.SharePoint.Administration
         }
     }
 
-    public enum SPSolutionOperationResult { NoOperationPerformed = 0, DeploymentSucceeded = 1, DeploymentFailedFileCopy = 2, DeploymentFailedFeatureInstall = 3, DeploymentFailedCabExtraction = 4, DeploymentWarningsOccurred = 5 }
+    public enum SPSolutionOperationResult { NoOperationPerformed = 0, DeploymentSucceeded = 1, DeploymentFailedFileCopy = 2, DeploymentFailedFeatureInstall = 3, DeploymentFailedCabExtraction = 4, DeploymentWarningsOccurred = 5, RetractionSucceeded = 6 }
 
     public class SPSolutionCollection
     {
@@ -290,6 +290,21 @@ namespace Microsoft.SharePoint.Administration
                     z => (SPUrlZone)Enum.Parse(typeof(SPUrlZone), FarmStore.Get(z, "name")),
                     z => new SPIisSettings { Path = new DirectoryInfo(FarmStore.Get(z, "path")) });
             }
+        }
+
+        public SPSiteCollection Sites { get { return new SPSiteCollection(X.Elements("Site")); } }
+    }
+
+    /// <summary>The site collections of a web application.</summary>
+    public class SPSiteCollection : IEnumerable
+    {
+        private readonly List<XElement> mSites;
+
+        internal SPSiteCollection(IEnumerable<XElement> pSites) { mSites = pSites.ToList(); }
+
+        public IEnumerator GetEnumerator()
+        {
+            return mSites.Select(s => new SPSite(s)).GetEnumerator();
         }
     }
 

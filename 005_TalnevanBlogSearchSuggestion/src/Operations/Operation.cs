@@ -20,12 +20,12 @@ namespace Talnevan.Blog.Search.Suggestion.Operations
 
         internal Operation(string pStr)
         {
-            // Both ':' and '|' split, with empty pieces dropped, so "addWord:|a:|b:|hello" yields
-            // four parts, and a phrase holding either character is cut at it.
-            char[] lCharSeparators = new char[] { ':', '|' };
+            // The pieces are joined by ":|", with empty pieces dropped, so "addWord:|a:|b:|hello"
+            // yields four parts; the fourth keeps the rest, so a phrase may hold ':' or '|'.
+            string[] lCharSeparators = new string[] { ":|" };
             string[] lArr;
 
-            lArr = pStr.Split(lCharSeparators, StringSplitOptions.RemoveEmptyEntries);
+            lArr = pStr.Split(lCharSeparators, 4, StringSplitOptions.RemoveEmptyEntries);
             this.lNameOperation = lArr[0];
             // The name and first argument must be present; fewer than two parts throws
             // IndexOutOfRangeException.
@@ -35,8 +35,7 @@ namespace Talnevan.Blog.Search.Suggestion.Operations
             {
                 this.lArgTwo = lArr[2];
             }
-            // Parts beyond the fourth are ignored; ArgThree stays null when absent, unlike the
-            // other arguments.
+            // ArgThree stays null when absent, unlike the other arguments.
             if (lArr.Length > 3)
             {
                 this.lArgThree = lArr[3];

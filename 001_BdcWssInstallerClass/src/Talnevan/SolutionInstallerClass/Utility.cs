@@ -89,6 +89,7 @@ namespace Talnevan.SolutionInstallerClass
                 if (key != null)
                 {
                     object installStatus = key.GetValue("SharePoint");
+                    key.Close();
                     // Equals compares the registry value as an object, so only a string value of
                     // exactly "Installed" passes.
                     if (installStatus != null && installStatus.Equals("Installed"))
@@ -108,8 +109,10 @@ namespace Talnevan.SolutionInstallerClass
         {
             get
             {
-                ServiceController myServiceController = new ServiceController("SPAdmin");
-                return (myServiceController.Status == ServiceControllerStatus.Running);
+                using (ServiceController myServiceController = new ServiceController("SPAdmin"))
+                {
+                    return (myServiceController.Status == ServiceControllerStatus.Running);
+                }
             }
         }
 
@@ -120,8 +123,10 @@ namespace Talnevan.SolutionInstallerClass
         {
             get
             {
-                ServiceController myServiceController = new ServiceController("SPTimerV3");
-                return (myServiceController.Status == ServiceControllerStatus.Running);
+                using (ServiceController myServiceController = new ServiceController("SPTimerV3"))
+                {
+                    return (myServiceController.Status == ServiceControllerStatus.Running);
+                }
             }
         }
         /// <summary>
@@ -139,8 +144,8 @@ namespace Talnevan.SolutionInstallerClass
         public static void CheckRetraction(SPSolution pSolution)
         {
             // Retraction is treated as failed unless the last operation result is
-            // DeploymentSucceeded.
-            if (pSolution.LastOperationResult != SPSolutionOperationResult.DeploymentSucceeded)
+            // RetractionSucceeded.
+            if (pSolution.LastOperationResult != SPSolutionOperationResult.RetractionSucceeded)
             {
                 throw new Exception("Solution retraction error!");
             }
@@ -173,6 +178,7 @@ namespace Talnevan.SolutionInstallerClass
             // Blocks until the batch file ends, so the Deployed check in RemoveSolution sees the
             // state after the timer job has run.
             timerJob.WaitForExit();
+            timerJob.Dispose();
         }
     }
 }

@@ -90,6 +90,7 @@ namespace Talnevan.SolutionInstallerClass
                 if (wssRegistrySubKey != null)
                 {
                     Object wssInstalled = wssRegistrySubKey.GetValue("SharePoint");
+                    wssRegistrySubKey.Close();
                     // Equals compares the stored value with "Installed". A missing key or value
                     // gives false.
                     if (wssInstalled != null && wssInstalled.Equals("Installed"))
@@ -106,12 +107,14 @@ namespace Talnevan.SolutionInstallerClass
         {
             get
             {
-                ServiceController sc = new ServiceController("SPAdmin");
-                // Any other status, including StartPending or Paused, counts as not running. A
-                // service that does not exist makes Status throw InvalidOperationException.
-                if (sc.Status == ServiceControllerStatus.Running)
-                    return true;
-                return false;
+                using (ServiceController sc = new ServiceController("SPAdmin"))
+                {
+                    // Any other status, including StartPending or Paused, counts as not running. A
+                    // service that does not exist makes Status throw InvalidOperationException.
+                    if (sc.Status == ServiceControllerStatus.Running)
+                        return true;
+                    return false;
+                }
             }
         }
 
@@ -122,10 +125,12 @@ namespace Talnevan.SolutionInstallerClass
         {
             get
             {
-                ServiceController sc = new ServiceController("SPTimerV3");
-                if (sc.Status == ServiceControllerStatus.Running)
-                    return true;
-                return false;
+                using (ServiceController sc = new ServiceController("SPTimerV3"))
+                {
+                    if (sc.Status == ServiceControllerStatus.Running)
+                        return true;
+                    return false;
+                }
             }
         }
 
@@ -147,7 +152,7 @@ namespace Talnevan.SolutionInstallerClass
         {
             SPSolutionOperationResult retractResult;
             retractResult = pSolution.LastOperationResult;
-            if (retractResult != SPSolutionOperationResult.DeploymentSucceeded)
+            if (retractResult != SPSolutionOperationResult.RetractionSucceeded)
             {
                 throw new Exception("Solution retraction error!");
             }
@@ -176,6 +181,7 @@ namespace Talnevan.SolutionInstallerClass
             // Blocks until the batch ends. Its exit code is not read, so callers judge success
             // from the solution's state.
             p.WaitForExit();
+            p.Dispose();
         }
         #endregion
     }
