@@ -24,17 +24,24 @@ namespace Talnevan.Tests
                     File.Copy(f, Path.Combine(hive, Path.GetFileName(f)));
                 File.WriteAllText(Path.Combine(target, "Talnevan.Blog.Configuration.resx"), "old");
                 File.SetAttributes(Path.Combine(target, "Talnevan.Blog.Configuration.resx"), FileAttributes.ReadOnly);
-                var properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = new SPSite("http://127.0.0.1:8080") } };
+                Guid feature = new Guid("6f1d2c3b-4a5e-4b7c-9d8e-0a1b2c3d4e5f");
+                // Made anew for each call, as each stsadm run reads the farm anew.
+                Func<SPFeatureReceiverProperties> properties = () => new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = new SPSite("http://127.0.0.1:8080"), DefinitionId = feature } };
 
-                new DocLibConfigutarionFeatureHandle().FeatureActivated(properties);
+                new DocLibConfigutarionFeatureHandle().FeatureActivated(properties());
                 Assert.Contains("DocLibConfiguration_MajorLimitError", File.ReadAllText(Path.Combine(target, "Talnevan.Blog.Configuration.resx")));
                 Assert.Contains("Solo se permiten números", File.ReadAllText(Path.Combine(target, "Talnevan.Blog.Configuration.es.resx")));
 
-                new DocLibConfigutarionFeatureHandle().FeatureDeactivating(properties);
+                // Another site collection of the web application still has the feature: the files stay.
+                File.WriteAllText(farm.Path, farm.Text.Replace("</Site>", "</Site><Site id=\"7e0f1c2d-1111-4a2b-8c3d-000000000002\" url=\"http://127.0.0.1:8080/sites/equipo\"><Feature id=\"" + feature + "\" /></Site>"));
+                new DocLibConfigutarionFeatureHandle().FeatureDeactivating(properties());
+                Assert.Equal(2, Directory.GetFiles(target).Length);
+                File.WriteAllText(farm.Path, farm.Text.Replace("<Feature id=\"" + feature + "\" />", ""));
+                new DocLibConfigutarionFeatureHandle().FeatureDeactivating(properties());
                 Assert.Empty(Directory.GetFiles(target));
 
                 File.Delete(Path.Combine(hive, "Talnevan.Blog.Configuration.es.resx"));
-                var ex = Assert.Throws<Exception>(() => new DocLibConfigutarionFeatureHandle().FeatureActivated(properties));
+                var ex = Assert.Throws<Exception>(() => new DocLibConfigutarionFeatureHandle().FeatureActivated(properties()));
                 Assert.Equal("The resource file Talnevan.Blog.Configuration.es.resx not exist", ex.Message);
             }
         }
@@ -72,6 +79,10 @@ namespace Talnevan.Tests
             site.Post(Page, html, Choices(value, "Minor", "8", "2"));
             Assert.Equal("/_layouts/settings.aspx", site.LastUrl);
             Assert.Contains("title=\"Informes\" type=\"DocumentLibrary\" enableModeration=\"true\" enableMinorVersions=\"true\" enableVersioning=\"true\" draftVersionVisibility=\"Author\" forceCheckout=\"true\" majorVersionLimit=\"8\" majorWithMinorVersionsLimit=\"2\"", site.FarmText);
+
+            // With approval, the chosen draft security is kept without minor versions too.
+            site.Post(Page, SelectInformes(site, out value), Choices(value, "Major", "8", null));
+            Assert.Contains("enableMinorVersions=\"false\" enableVersioning=\"true\" draftVersionVisibility=\"Author\"", site.FarmText);
         }
 
         [Fact]

@@ -45,6 +45,21 @@ namespace Talnevan.Tests
             Assert.Contains(">Luis Gil</Value>", site.FarmText);
             string edit = site.Get(site.LastUrl.Replace("Mode=Display", "Mode=Edit"));
             Assert.Contains("<option selected=\"selected\" value=\"Luis Gil\">Luis Gil</option>", edit);
+
+            // A value the query no longer returns, or none, leaves the list as the query gives it.
+            foreach (string id in new[] { "1", "2" })
+                Assert.Contains("<option value=\"Ana Ruiz\">Ana Ruiz</option>", site.Get(form + "&ID=" + id + "&Mode=Edit"));
+
+            // A query without rows leaves the list empty, and the item is saved without a value.
+            using (var c = new SqliteConnection("Data Source=" + Path.Combine(WebSite.Folder, "clientes.db")))
+            {
+                c.Open();
+                new SqliteCommand("DELETE FROM Clientes;", c).ExecuteNonQuery();
+            }
+            html = site.Get(form);
+            Assert.Matches("<select name=\"[^\"]*ddlResultSelect\"[^>]*>\\s*</select>", html);
+            site.Post(form, html, new Dictionary<string, string> { { "SaveButton", "Save" } });
+            Assert.Contains("Mode=Display", site.LastUrl);
         }
 
         [Fact]
@@ -99,6 +114,9 @@ namespace Talnevan.Tests
             string shown = site.Post(form, html, new Dictionary<string, string> { { box, "C-300" }, { "SaveButton", "Save" } });
             Assert.Contains("Mode=Display", site.LastUrl);
             Assert.Contains(">C-300</td>", shown);
+
+            // An item without a value opens for editing with an empty box.
+            Assert.Matches("<input [^>]*name=\"[^\"]*txtValueField\"", site.Get(form + "&ID=2&Mode=Edit"));
         }
     }
 }

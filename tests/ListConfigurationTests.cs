@@ -128,8 +128,8 @@ namespace Talnevan.Tests
             Assert.Equal("true", (string)l.Attribute("enableVersioning"));
             Assert.Equal("false", (string)l.Attribute("enableMinorVersions"));
             Assert.Equal("0", (string)l.Attribute("majorVersionLimit"));
-            // Approval alone would keep the approvers' security; without minor versions it falls back to readers.
-            Assert.Equal("Reader", (string)l.Attribute("draftVersionVisibility"));
+            // Approval keeps the approvers' security without minor versions too.
+            Assert.Equal("Approver", (string)l.Attribute("draftVersionVisibility"));
             Assert.Null(l.Attribute("forceCheckout"));
         }
 
@@ -147,6 +147,14 @@ namespace Talnevan.Tests
             string refused = Save(new WebSite(), "DocumentLibrary", Items(Documentos), new Dictionary<string, string> {
                 { "mVersionSection$docVersion", "Create major versions" }, { "mVersionSection$chkMajorVersion", "on" }, { "mVersionSection$txtNumberMajorVs", "cinco" } });
             Assert.Contains("Enter a whole number.", refused);
+
+            // A limit ticked but left empty is refused before any list is reset.
+            site = new WebSite();
+            System.IO.File.WriteAllText(WebSite.FarmPath, site.FarmText.Replace("title=\"Documentos\" type=\"DocumentLibrary\"", "title=\"Documentos\" type=\"DocumentLibrary\" enableVersioning=\"true\" forceCheckout=\"true\""));
+            refused = Save(site, "DocumentLibrary", Items(Documentos), new Dictionary<string, string> {
+                { "mVersionSection$docVersion", "Create major versions" }, { "mVersionSection$chkMajorVersion", "on" }, { "mVersionSection$txtNumberMajorVs", "" } });
+            Assert.Contains("Input string was not in a correct format.", refused);
+            Assert.Equal("true", (string)List(site, Documentos).Attribute("forceCheckout"));
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Talnevan.Blog.CustomField
                 mConnection.Open();
                 lblTestConnection.Text = "Se conecto correctamente";
             }
-            catch (OleDbException pEx)
+            catch (Exception pEx)
             {
                 lblTestConnection.Text = pEx.Message;
             }
@@ -114,7 +114,7 @@ namespace Talnevan.Blog.CustomField
                 }
                 lblTestSelect.Text = "Se ejecuto correctamente";
             }
-            catch (OleDbException pEx)
+            catch (Exception pEx)
             {
                 lblTestSelect.Text = pEx.Message;
             }

@@ -29,13 +29,19 @@ namespace Talnevan.Blog.CustomField
         {
             get
             {
-                return ddlResultSelect.SelectedItem.Text;
+                // A query without rows leaves the list empty, and no value is saved.
+                return ddlResultSelect.SelectedItem == null ? null : ddlResultSelect.SelectedItem.Text;
             }
             set
             {
                 this.EnsureChildControls();
 
-                ddlResultSelect.Items.FindByText(value.ToString()).Selected = true;
+                // No value, or one the query no longer returns, leaves the list's own selection.
+                ListItem lItem = value == null ? null : ddlResultSelect.Items.FindByText(value.ToString());
+                if (lItem != null)
+                {
+                    lItem.Selected = true;
+                }
             }
         }
 

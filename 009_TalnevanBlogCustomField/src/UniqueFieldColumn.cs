@@ -57,7 +57,7 @@ namespace Talnevan.Blog.CustomField
             set
             {
                 this.EnsureChildControls();
-                this.txtValueField.Text = value.ToString();
+                this.txtValueField.Text = Convert.ToString(value);
             }
         }
 

@@ -16,7 +16,8 @@ namespace Talnevan.Blog.CustomField
 
         public override string GetValidatedString(object value)
         {
-            return value.ToString();
+            // A null value goes to the base field, which checks a required value.
+            return value == null ? base.GetValidatedString(value) : value.ToString();
         }
 
         public override BaseFieldControl FieldRenderingControl

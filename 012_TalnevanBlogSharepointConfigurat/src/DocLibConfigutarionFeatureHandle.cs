@@ -97,6 +97,17 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                     lCurrentSite = ((SPWeb)properties.Feature.Parent).Site;
                 }
                 SPWebApplication webApp = lCurrentSite.WebApplication;
+                // The resource files serve the whole web application, so they stay while another
+                // site collection of it still has the feature active.
+                foreach (SPSite lSite in webApp.Sites)
+                {
+                    bool lStillActive = lSite.ID != lCurrentSite.ID && lSite.Features[properties.Feature.DefinitionId] != null;
+                    lSite.Dispose();
+                    if (lStillActive)
+                    {
+                        return;
+                    }
+                }
                 foreach (SPUrlZone zone in webApp.IisSettings.Keys)
                 {
                     SPIisSettings iisSettings = webApp.IisSettings[zone];

@@ -191,6 +191,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         private void ResetConfigurationDocumentLibrary(string pItemSelected)
         {
             using (SPWeb lWebDoclib = GetWebByGuid(pItemSelected))
+            using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
                 string lguidData = pItemSelected;
@@ -211,6 +212,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         private void SaveChangeDocumentLibraryLoaded(string pItemSelected)
         {
             using (SPWeb lWebDoclib = GetWebByGuid(pItemSelected))
+            using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
                 string lguidData = pItemSelected;
@@ -314,9 +316,9 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                         docLib.DraftVersionVisibility = DraftVisibilityType.Approver;
                     }
                 }
-                // This block runs after the approval block and overwrites its visibility, so
-                // Approver only survives when neither branch here matches; with minor versions on,
-                // index 2 leaves the value set above.
+                // This block runs after the approval block. With minor versions on it sets Reader or
+                // Author, and index 2 leaves the Approver set above; without them, approval keeps
+                // the visibility chosen above.
                 if(this.docVersion.SelectedIndex == 2)
                 {
                     if (this.docSecurity.SelectedIndex == 0)
@@ -328,10 +330,10 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                         docLib.DraftVersionVisibility = DraftVisibilityType.Author;
                     }
                 }
-                else
+                else if (this.docApproval.SelectedIndex != 0)
                 {
-                    // Without minor versions, drafts do not exist, so visibility always falls back
-                    // to Reader even if approval chose otherwise.
+                    // Without minor versions or approval there are no drafts, so visibility falls
+                    // back to Reader.
                     docLib.DraftVersionVisibility = DraftVisibilityType.Reader;
                 }
                 //Finnaly the checkin no need according with the selected value the repsonse is true or false, checkout
@@ -350,6 +352,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         private void LoadConfiguratioinDocLibrary(string pItemSelected)
         {
             using (SPWeb lWebDoclib = GetWebByGuid(pItemSelected))
+            using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
                 string lguidData = pItemSelected;
@@ -445,6 +448,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                 TreeNode tnW = this.CreateTreeNode(Web);
                 this.mRootTreeNode.ChildNodes.Add(tnW);
                 this.LoadWebsDocLib(Web, tnW);
+                Web.Dispose();
             }
             this.trvWebs.Nodes.Add(mRootTreeNode);
         }
@@ -464,8 +468,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
             string _mVguidData = pValue;
             string[] _mGudWeb;
             _mGudWeb = _mVguidData.Split(new char[] { '|' });
-            // The SPSite opened here is not disposed by callers; they dispose only the returned
-            // SPWeb.
+            // Callers dispose the returned SPWeb and then its Site, the SPSite opened here.
             SPSite lspite = new SPSite(new Guid(_mGudWeb[0].ToString()));
             return lspite.AllWebs[new Guid(_mGudWeb[1].ToString())];
         }
@@ -499,6 +502,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                 TreeNode tnW = CreateTreeNode(wWeb);
                 pTreeElement.ChildNodes.Add(tnW);
                 LoadWebsDocLib(wWeb, tnW);
+                wWeb.Dispose();
             }
         }
     }

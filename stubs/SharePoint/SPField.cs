@@ -198,5 +198,33 @@ namespace Microsoft.SharePoint
     {
         /// <summary>The site or web the feature is activated on.</summary>
         public object Parent { get; set; }
+        public Guid DefinitionId { get; set; }
+    }
+
+    /// <summary>The features active on a site collection, kept as its Feature elements. Add and
+    /// Remove only record that state: stsadm calls the feature's receiver.</summary>
+    public class SPFeatureCollection
+    {
+        private readonly SPSite mSite;
+
+        internal SPFeatureCollection(SPSite pSite) { mSite = pSite; }
+
+        public SPFeature this[Guid featureId]
+        {
+            get { return mSite.X.Elements("Feature").Any(f => FarmStore.GetId(f) == featureId) ? new SPFeature { Parent = mSite, DefinitionId = featureId } : null; }
+        }
+
+        public SPFeature Add(Guid featureId)
+        {
+            if (this[featureId] == null) mSite.X.Add(new XElement("Feature", new XAttribute("id", featureId)));
+            FarmStore.Save();
+            return this[featureId];
+        }
+
+        public void Remove(Guid featureId)
+        {
+            mSite.X.Elements("Feature").Where(f => FarmStore.GetId(f) == featureId).Remove();
+            FarmStore.Save();
+        }
     }
 }

@@ -43,6 +43,7 @@ namespace Microsoft.SharePoint
         public SPWeb RootWeb { get { return new SPWeb(this, X.Element("Web")); } }
         public SPWebCollection AllWebs { get { return new SPWebCollection(this, X.Descendants("Web")); } }
         public SPWebApplication WebApplication { get { return new SPWebApplication(X.Parent); } }
+        public SPFeatureCollection Features { get { return new SPFeatureCollection(this); } }
 
         public void Dispose() { }
     }

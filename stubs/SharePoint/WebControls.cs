@@ -168,7 +168,7 @@ namespace Microsoft.SharePoint.WebControls
         {
             base.OnLoad(e);
             EnsureChildControls();
-            if (!Page.IsPostBack && ControlMode == SPControlMode.Edit && ItemFieldValue != null) Value = ItemFieldValue;
+            if (!Page.IsPostBack && ControlMode == SPControlMode.Edit) Value = ItemFieldValue;
         }
 
         /// <summary>Instantiates the template named by DefaultTemplateName in the CONTROLTEMPLATES files.</summary>

@@ -2,6 +2,7 @@
 //   -o execadmsvcjobs                                   runs the due one-time jobs (solution deployments and retractions)
 //   -o deploysolution -name N (-url U | -allcontenturls) schedules the solution's deployment
 //   -o activatefeature|deactivatefeature -name N -url U  calls the feature's receiver (hive TEMPLATE/FEATURES/N/feature.xml)
+//                                                       and records the feature as active or not on the site collection
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -84,9 +85,13 @@ namespace Stsadm
             };
             Type type = Assembly.Load(assembly).GetType((string)feature.Attribute("ReceiverClass"), true);
             SPFeatureReceiver receiver = (SPFeatureReceiver)Activator.CreateInstance(type);
-            SPFeatureReceiverProperties properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = site } };
+            Guid id = new Guid((string)feature.Attribute("Id"));
+            SPFeatureReceiverProperties properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = site, DefinitionId = id } };
             if (pActivate) receiver.FeatureActivated(properties);
             else receiver.FeatureDeactivating(properties);
+            // As SharePoint does, the feature counts as active from its activation until its deactivation.
+            if (pActivate) site.Features.Add(id);
+            else site.Features.Remove(id);
         }
     }
 }

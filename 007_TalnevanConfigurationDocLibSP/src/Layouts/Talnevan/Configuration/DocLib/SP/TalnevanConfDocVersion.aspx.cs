@@ -48,7 +48,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                     docVersion.Items[2].Enabled = true;
                 } else {
                     chkDraftVersion.Enabled = false;
-                    txtNumberDraftVs.Enabled = true;
+                    txtNumberDraftVs.Enabled = false;
                     docVersion.Items[2].Enabled = false;
                 }
             }
@@ -62,6 +62,13 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
         /// </summary>
         protected void mBtnOk_Click(object sender, EventArgs e) {
             try {
+                //los límites se leen antes de restablecer las listas: si uno no es un número, ninguna lista cambia
+                if (chkMajorVersion.Checked && docVersion.SelectedIndex > 0) {
+                    Convert.ToInt32(txtNumberMajorVs.Text);
+                }
+                if (chkDraftVersion.Checked && docVersion.SelectedIndex == 2 && mIsDocLib) {
+                    Convert.ToInt32(txtNumberDraftVs.Text);
+                }
                 foreach (ItemSelected lItemSelect in this.mListSelected) {
                     this.ResetConfigurationDocumentLibrary(lItemSelect);
                     this.SaveChangeDocumentLibraryLoaded(lItemSelect);
@@ -162,8 +169,8 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                         if (docSecurity.SelectedIndex == 1) {
                             lSPDocLibraryList.DraftVersionVisibility = DraftVisibilityType.Author;
                         }
-                    } else {
-                        //lo eestablecemos a lector para que no tenga en cuenta la versión secundaria
+                    } else if (docApproval.SelectedIndex != 0) {
+                        //sin aprobación ni versión secundaria no hay borradores: lo establecemos a lector
                         lSPDocLibraryList.DraftVersionVisibility = DraftVisibilityType.Reader;
                     }
                     //check out

@@ -109,6 +109,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
             mDocLst = new List<ItemSelected>();
             ItemSelected lDocLibraryItem = null;
             using (SPWeb lWeb = GetWebByGuid(mTrvWebs.SelectedValue))
+            using (SPSite lSite = lWeb.Site)
             {
                 foreach (SPList lList in lWeb.Lists)
                 {
@@ -267,6 +268,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                 lItemSelected.GuidWeb = lLib.ParentWeb.ID.ToString();
                 lItemSelected.GuidList = lLib.ID.ToString();
                 lItemSelected.TitleList = lLib.Title;
+                lSPWeb.Dispose();
             }
             return lItemSelected;
 
@@ -290,6 +292,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                 TreeNode lTreenode = this.CreateTreeNode(lWeb);
                 mRootTreeNode.ChildNodes.Add(lTreenode);
                 LoadWebsDocLib(lWeb, lTreenode);
+                lWeb.Dispose();
             }
             mTrvWebs.Nodes.Add(mRootTreeNode);
         }
@@ -300,6 +303,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                 TreeNode lSubNode = CreateTreeNode(Subweb);
                 pTreeElement.ChildNodes.Add(lSubNode);
                 this.LoadWebsDocLib(Subweb, lSubNode);
+                Subweb.Dispose();
             }
         }
         private TreeNode CreateTreeNode(SPWeb lWeb)
@@ -316,10 +320,9 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
         #region Métodos auxiliares
         private SPWeb GetWebByGuid(String pValue)
         {
-            using (SPSite lSite = new SPSite(new Guid(GetValuesSelectedNodeTreeView(pValue)[0].ToString())))
-            {
-                return lSite.AllWebs[new Guid(GetValuesSelectedNodeTreeView(pValue)[1].ToString())];
-            }
+            // The site stays open for the returned web; the caller disposes the web and its Site.
+            SPSite lSite = new SPSite(new Guid(GetValuesSelectedNodeTreeView(pValue)[0].ToString()));
+            return lSite.AllWebs[new Guid(GetValuesSelectedNodeTreeView(pValue)[1].ToString())];
         }
         private String[] GetValuesSelectedNodeTreeView(String pValue)
         {
