@@ -45,7 +45,8 @@ namespace Talnevan.Tests
             string html = site.Get(Page);
             Assert.Contains("<option value=\"SSPOtro\">SSPOtro</option>", html);
             Assert.Contains("<td>Size</td>", html);
-            Assert.Contains("<td>Otra</td>", site.Post(Page, html, new Dictionary<string, string> { { "ddlShared", "SSPOtro" }, { "__EVENTTARGET", "ddlShared" } }));
+            string other = site.Post(Page, html, new Dictionary<string, string> { { "ddlShared", "SSPOtro" }, { "__EVENTTARGET", "ddlShared" } });
+            Assert.Contains("<td>Otra</td>", other);
 
             string xml = site.Post(Page, html, new Dictionary<string, string> { { "propSelected", "0;2" }, { "__EVENTTARGET", "lkbExpImp" } });
             var exported = new XmlDocument();
@@ -53,6 +54,11 @@ namespace Talnevan.Tests
             Assert.Equal(2, exported.SelectNodes("/ManagedProperties/MetadataProperty").Count);
             Assert.Equal("ows_Title", exported.SelectSingleNode("//MetadataProperty[@PropertyName='Title']/PropertiesMappings/Mapping[@Category='SharePoint']").InnerText);
             Assert.NotNull(exported.SelectSingleNode("//MetadataProperty[@PropertyName='Size'][@Type='Integer']"));
+            Assert.NotNull(exported.SelectSingleNode("//MetadataProperty[@PropertyName='Title'][@MayBeDeleted='True']"));
+
+            // The chosen provider is gone on the next request: the page says so.
+            File.WriteAllText(WebSite.FarmPath, Regex.Replace(site.FarmText, "<Provider name=\"SSPOtro\".*?</Provider>", "", RegexOptions.Singleline));
+            Assert.Contains("The shared services provider &quot;SSPOtro&quot; does not exist.", site.Post(Page, other, new Dictionary<string, string> { { "__EVENTTARGET", "mnuTabs" }, { "__EVENTARGUMENT", "1" } }));
         }
 
         [Fact]
@@ -89,6 +95,7 @@ namespace Talnevan.Tests
             var import = new Dictionary<string, string> { { "__EVENTTARGET", "lkbExpImp" } };
             Assert.Contains("You must load a file", site.Post(Page, html, import));
             Assert.Contains("You must load a XML file", site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.txt", "text/plain", "x" }));
+            Assert.Matches("mError\"[^>]*>[^<]*The following elements are not closed: ManagedProperties\\.", site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.xml", "text/xml", "<ManagedProperties>" }));
 
             string file = "<ManagedProperties>" + Property("Cliente", "Text", "ows_Title") + "</ManagedProperties>";
             Assert.Contains("The properties was imported to the Shared Services Providers", site.Post(Page, html, import, new[] { "mImportProperties$mUploadXml", "p.xml", "text/xml", file }));
@@ -105,7 +112,9 @@ namespace Talnevan.Tests
         {
             using (var farm = new FarmFile())
             {
-                Dom("SSPSidmossfa").DeleteAllManagedProperty(Doc(Property("Title", "Text", "ows_Title") + Property("Size", "Integer", "")));
+                // With no handler on its events, as another caller may use it.
+                new DomMetadataProperty("SSPSidmossfa", Schema("MetadataPropertySchema.xsd"), Schema("ManagedPropertiesErrors.xsd"))
+                    .DeleteAllManagedProperty(Doc(Property("Title", "Text", "ows_Title") + Property("Size", "Integer", "")));
                 Assert.DoesNotContain("name=\"Title\" pid", farm.Text);
                 Assert.DoesNotContain("name=\"Size\"", farm.Text);
                 Assert.Contains("name=\"Author\"", farm.Text);

@@ -75,6 +75,10 @@ namespace Talnevan.Tests
             Assert.Contains("<diacritics_sensitive>1</diacritics_sensitive><expansion><sub>car</sub><sub>automobile</sub></expansion>" +
                 "<replacement><pat>NT5</pat><pat>W2K</pat><pat>NT 5.0</pat><sub>Windows 2000</sub><sub>Windows NT 5</sub></replacement></thesaurus>", saved);
             Assert.Contains("<Service name=\"OSearch\" status=\"Running\" />", site.FarmText);
+
+            // A web whose language has no thesaurus file opens on the first one.
+            File.WriteAllText(WebSite.FarmPath, site.FarmText.Replace("language=\"1033\"", "language=\"1031\""));
+            Assert.Contains("<option selected=\"selected\" value=\"tsenu.xml\">English</option>", site.Get(Page));
         }
 
         [Fact]
@@ -117,7 +121,7 @@ namespace Talnevan.Tests
         }
 
         [Fact]
-        public void DeletingEveryEntryKeepsTheOldOnesInTheWrittenXml()
+        public void DeletingEveryEntryRemovesItFromTheWrittenXml()
         {
             using (new FarmFile(string.Empty))
             {
@@ -125,8 +129,8 @@ namespace Talnevan.Tests
                 Assert.True(thesaurus.DeletepSynonymsByName("run"));
                 Assert.True(thesaurus.DeleteReplacementByName("NT5"));
                 string xml = thesaurus.GetXmlThesaurus().OuterXml;
-                Assert.Contains("<expansion><sub>run</sub><sub>jog</sub></expansion>", xml);
-                Assert.Contains("<replacement><pat>NT5</pat>", xml);
+                Assert.DoesNotContain("<expansion>", xml);
+                Assert.DoesNotContain("<replacement>", xml);
             }
         }
     }

@@ -273,15 +273,15 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
                         {
                             SPHourlySchedule hourlySchedule = new SPHourlySchedule();
                             hourlySchedule.BeginMinute = minuteFrom;
-                            // When "To" is empty or 0 the window is one minute wide, so a begin of
-                            // 59 gives an EndMinute of 60.
+                            // When "To" is empty or 0 the window is one minute wide, ending at 59 at
+                            // the latest.
                             if (minuteTo > 0)
                             {
                                 hourlySchedule.EndMinute = minuteTo;
                             }
                             else
                             {
-                                hourlySchedule.EndMinute = minuteFrom + 1;
+                                hourlySchedule.EndMinute = Math.Min(minuteFrom + 1, 59);
                             }
                             schedule = hourlySchedule;
                         }

@@ -97,19 +97,18 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
                     // get the last loaded panel from ViewState
                     mExport = (bool)ViewState["PanelExport"];
                     // On postback, ViewState["PanelExport"] must already have been set by
-                    // LoadTab_Export or LoadTab_Import. If it is missing, the cast throws and the
-                    // catch below swallows the exception.
+                    // LoadTab_Export or LoadTab_Import. If it is missing, the cast throws.
                     if (mExport)
                         LoadTab_Export();    //Create the tab on Tab1
                     else
                         LoadTab_Import();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Any failure while loading is swallowed, so the page renders with whatever state
-                // was reached.
-                String s = ex.Message;
+                // A failure while loading, such as a provider that no longer exists, is not hidden:
+                // the user gets it as the page's error.
+                throw;
             }
         }
         /// <summary>

@@ -56,9 +56,9 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
         #region "Methods"
 
         /// <summary>
-        /// Shows a message in mError when no file or a non-XML content type is posted. Otherwise it
-        /// imports the file and leaves the outcome in HasError and PropWithErros for the page to
-        /// render.
+        /// Shows a message in mError when no file, a non-XML content type or a file that is not
+        /// well-formed XML is posted. Otherwise it imports the file and leaves the outcome in
+        /// HasError and PropWithErros for the page to render.
         /// </summary>
         public void ImportXml()
         {
@@ -73,8 +73,25 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
                     XmlReader lReader = XmlReader.Create(this.mUploadXml.FileContent);
                     //Create document
                     XmlDocument lXmlDoc = new XmlDocument();
-                    // Loading document
-                    lXmlDoc.Load(lReader);
+                    try
+                    {
+                        // Loading document
+                        lXmlDoc.Load(lReader);
+                    }
+                    catch (XmlException lex)
+                    {
+                        // A file that is not well-formed XML is refused with the parser's message.
+                        Literal lLiter = new Literal();
+                        lLiter.Text = HttpUtility.HtmlEncode(lex.Message);
+                        mError.Controls.Clear();
+                        mError.Controls.Add(lLiter);
+                        return;
+                    }
+                    finally
+                    {
+                        // The document holds the whole file once loaded, so the reader is closed.
+                        lReader.Close();
+                    }
                     /// if this file is a valid xml, try it, else error
                     try
                     {

@@ -47,8 +47,7 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
         #region Events
 
         /// <summary>
-        /// Backing delegate raised directly by the public methods; it is invoked without a null
-        /// check, so a call with no subscriber throws NullReferenceException.
+        /// Backing delegate raised by the public methods when a handler is subscribed.
         /// </summary>
         private Talnevan.Search.Managed.Metadata.Dom.Events.ImportExportCopyOkEventHandler ImportExportCopyOkEvent;
         /// <summary>
@@ -62,7 +61,7 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
         }
 
         /// <summary>
-        /// Same as the OK delegate: raising it with no subscriber throws NullReferenceException.
+        /// Same as the OK delegate: raised only when a handler is subscribed.
         /// </summary>
         private Talnevan.Search.Managed.Metadata.Dom.Events.ImportExportCopyErrorEventHandler ImportExportCopyErrorEvent;
         /// <summary>
@@ -305,9 +304,9 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
             nodeElement = mDocManagedProperty.CreateElement("MetadataProperty");
             nodeElement.SetAttribute("PropertyName", pProperty.Name);
             nodeElement.SetAttribute("Type", pProperty.ManagedType.ToString());
-            // DeleteDisallowed is written under MayBeDeleted, so the value means the opposite of
-            // the name. Import does not read this attribute back.
-            nodeElement.SetAttribute("MayBeDeleted", pProperty.DeleteDisallowed.ToString());
+            // MayBeDeleted is the opposite of DeleteDisallowed. Import does not read this attribute
+            // back.
+            nodeElement.SetAttribute("MayBeDeleted", (!pProperty.DeleteDisallowed).ToString());
             nodeElement.SetAttribute("UseInScope", pProperty.EnabledForScoping.ToString());
             return nodeElement;
         }
@@ -315,6 +314,8 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
         private void ExportManagedPropertiesToXml() {
             //Document root node
             XmlNode nodeRoot = mDocManagedProperty.SelectSingleNode("ManagedProperties");
+            // Emptied first, so exporting again does not repeat the properties.
+            nodeRoot.RemoveAll();
 
             try {
                 foreach (ManagedProperty itemProperty in mSchemaSearch.AllManagedProperties) {
@@ -393,9 +394,9 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
                 // only existing properties.
                 if (!mHasError) {
                     //Raise ok event
-                    ImportExportCopyOkEvent(this, new ImportExportCopyOkEvenArgs(mDocManagedProperty));
+                    ImportExportCopyOkEvent?.Invoke(this, new ImportExportCopyOkEvenArgs(mDocManagedProperty));
                 } else {
-                    ImportExportCopyErrorEvent(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
+                    ImportExportCopyErrorEvent?.Invoke(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
                 }
 
 
@@ -431,14 +432,14 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
                 }
 
                 // Success returns an empty new document, not mDocManagedProperty.
-                ImportExportCopyOkEvent(this, new ImportExportCopyOkEvenArgs(new XmlDocument()));
+                ImportExportCopyOkEvent?.Invoke(this, new ImportExportCopyOkEvenArgs(new XmlDocument()));
 
             } catch (Exception e) {
 
                 LogErrorInXml(false, false,true,e.Message, e.StackTrace);
                 // Unlike import, deletion reports exceptions through the error event instead of
                 // rethrowing; deletions done before the failure stay.
-                ImportExportCopyErrorEvent(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
+                ImportExportCopyErrorEvent?.Invoke(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
             }
         }
         #endregion
@@ -450,13 +451,12 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
         /// The method will start the process of export with the default schema
         /// </summary>
         public void ExportManagedProperties() {
-            // Each call appends to the same document, so exporting twice duplicates every property
-            // node.
+            // Each call rebuilds the same document, so exporting twice gives the properties once.
             ExportManagedPropertiesToXml();
             if (!mHasError) {
-                ImportExportCopyOkEvent(this, new ImportExportCopyOkEvenArgs(mDocManagedProperty));
+                ImportExportCopyOkEvent?.Invoke(this, new ImportExportCopyOkEvenArgs(mDocManagedProperty));
             } else {
-                ImportExportCopyErrorEvent(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
+                ImportExportCopyErrorEvent?.Invoke(this, new ImportExportCopyErrorEvenArgs(true, mDocErrors, mDocManagedProperty));
             }
         }
         #endregion

@@ -193,8 +193,8 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
 
                 mSidThesaurus = new TalnevanThesaurus(casesensitive, file);
                 
-                // The Cache entry uses the fixed key "mSidThesaurus", so one thesaurus object is
-                // shared by every request of the application, not kept per user or per session.
+                // The Cache entry's key is "mSidThesaurus" and the user's name, so each user edits
+                // a thesaurus object of their own.
                 SaveSidThesaurusInCache(mSidThesaurus);
             }
             else
@@ -213,7 +213,7 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
             object syncRoot = new object();
             lock (syncRoot)
             {
-                mSidThesaurus = (TalnevanThesaurus)Cache["mSidThesaurus"];
+                mSidThesaurus = (TalnevanThesaurus)Cache["mSidThesaurus" + User.Identity.Name];
             }
             return mSidThesaurus;
         }
@@ -223,7 +223,7 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
             object syncRoot = new object();
             lock (syncRoot)
             {
-                Cache["mSidThesaurus"] = mSidThesaurus;
+                Cache["mSidThesaurus" + User.Identity.Name] = mSidThesaurus;
             }
         }
         #region InitializeMethods
@@ -272,8 +272,12 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
             uint iContexLic = Microsoft.SharePoint.SPContext.Current.Web.Language;
 
             // If no thesaurus file matches the web's LCID, GetFileByLanguageLic returns null and
-            // this line throws. The same happens when FindByText finds no item.
-            ddlLanguages.Items.FindByText(GetFileByLanguageLic(iContexLic).Language).Selected = true;
+            // the first language stays selected.
+            tsFile lFileWeb = GetFileByLanguageLic(iContexLic);
+            if (lFileWeb != null)
+            {
+                ddlLanguages.Items.FindByText(lFileWeb.Language).Selected = true;
+            }
         }
         #endregion InitializeMethods
 

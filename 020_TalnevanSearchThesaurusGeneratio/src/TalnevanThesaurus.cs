@@ -487,12 +487,11 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
         private void LoadExpansion(XmlNode pRoot)
         {
             XmlNode pExpansion = null;
-            // When the list is empty, the old expansions stay in the file, so deleting every
-            // synonym is never saved.
+            // The old expansions are removed even when the list is empty, so deleting every
+            // synonym is saved too. "//expansion" searches the whole document, not only pRoot.
+            RemoveNodesExpansion(pRoot.SelectNodes("//expansion"));
             if (mSynonyms.Count > 0)
             {
-                // "//expansion" searches the whole document, not only pRoot.
-                RemoveNodesExpansion(pRoot.SelectNodes("//expansion"));
                 foreach (SynonymTs pSynonym in mSynonyms)
                 {
                     // Each expansion is written only as sub elements, so the SynonymName label is
@@ -530,11 +529,10 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
         private void LoadReplacement(XmlNode pRoot)
         {
             XmlNode pReplacement = null;
-            // As with expansions, an empty list leaves the existing replacements in place.
+            // As with expansions, the old replacements are removed even when the list is empty.
+            RemoveNodesReplacemnets(pRoot.SelectNodes("//replacement"));
             if (mReplacements.Count > 0)
             {
-                RemoveNodesReplacemnets(pRoot.SelectNodes("//replacement"));
-
                 foreach (ReplacementTs pReplacements in mReplacements)
                 {
                     pReplacement = pRoot.OwnerDocument.CreateElement("replacement");

@@ -74,11 +74,12 @@ namespace Talnevan.Search.Utility
 
         public static string GetPathOfficeServerApplication()
         {
-            // If the key or value is absent the empty default yields just a backslash.
+            // If the key or value is absent the empty default (null for a missing key) yields just
+            // a backslash.
             string Path =
-                Registry.GetValue(
+                Convert.ToString(Registry.GetValue(
                         @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Office Server\12.0\Search\Global\Gathering Manager",
-                        "DefaultApplicationsPath", string.Empty).ToString() + @"\";
+                        "DefaultApplicationsPath", string.Empty)) + @"\";
             return Path;
         }
 

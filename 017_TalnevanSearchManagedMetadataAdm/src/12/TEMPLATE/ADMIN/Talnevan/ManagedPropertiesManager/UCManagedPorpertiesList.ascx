@@ -30,6 +30,6 @@
         <asp:BoundField DataField="PropertyName" HeaderText="Property" />
         <asp:BoundField DataField="Type" HeaderText="Type" />
         <asp:BoundField DataField="UseInScope" HeaderText="Use in scopes" />
-        <asp:BoundField DataField="MayBeDeleted" HeaderText="Delete disallowed" />
+        <asp:BoundField DataField="MayBeDeleted" HeaderText="May be deleted" />
     </Columns>
 </SharePoint:SPGridView>
