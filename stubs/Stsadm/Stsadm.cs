@@ -87,11 +87,17 @@ namespace Stsadm
             SPFeatureReceiver receiver = (SPFeatureReceiver)Activator.CreateInstance(type);
             Guid id = new Guid((string)feature.Attribute("Id"));
             SPFeatureReceiverProperties properties = new SPFeatureReceiverProperties { Feature = new SPFeature { Parent = site, DefinitionId = id } };
-            if (pActivate) receiver.FeatureActivated(properties);
-            else receiver.FeatureDeactivating(properties);
             // As SharePoint does, the feature counts as active from its activation until its deactivation.
-            if (pActivate) site.Features.Add(id);
-            else site.Features.Remove(id);
+            if (pActivate)
+            {
+                receiver.FeatureActivated(properties);
+                site.Features.Add(id);
+            }
+            else
+            {
+                receiver.FeatureDeactivating(properties);
+                site.Features.Remove(id);
+            }
         }
     }
 }
