@@ -77,11 +77,11 @@ namespace BdcWssInstallerClass
         {
             base.Uninstall(savedState);
             this.SharepointCheck();
-            String file = GetApplicationDataFolder();
+            String folder = GetApplicationDataFolder();
 
             // Removal finds the solution by this fixed GUID and is given the folder, not the
             // package file.
-            if (Utility.RemoveSolution(new Guid("144c94c8-f984-47d0-b20d-31607fab0bd1"), file) != true)
+            if (Utility.RemoveSolution(new Guid("144c94c8-f984-47d0-b20d-31607fab0bd1"), folder) != true)
             {
                 throw new Exception("Error in retracting the solution.");
             }
@@ -94,19 +94,16 @@ namespace BdcWssInstallerClass
         /// </summary>
         private void SharepointCheck()
         {
-            bool f = Utility.IsSPAdmin;
-            if (f != true)
+            if (Utility.IsSPAdmin != true)
             {
                 throw new Exception("You need sharepoint admin rights.");
             }
-            f = Utility.AdminServiceCheck;
-            if (f != true)
+            if (Utility.AdminServiceCheck != true)
             {
                 throw new Exception(
                 "Windows SharePoint Services Administration service is not started");
             }
-            f = Utility.TimerServiceCheck;
-            if (f != true)
+            if (Utility.TimerServiceCheck != true)
             {
                 throw new Exception(
                 "Windows SharePoint Services Timer service is not started.");

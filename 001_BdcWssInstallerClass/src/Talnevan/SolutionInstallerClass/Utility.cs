@@ -28,7 +28,7 @@ namespace Talnevan.SolutionInstallerClass
         /// <param name="pTimerJobBatchPath">The folder holding the timer job batch file.</param>
         public static bool RemoveSolution(Guid pSolutionId, string pTimerJobBatchPath)
         {
-            bool IsLocked = false;
+            bool IsRemoved = false;
             SPFarm myLocalFarm = SPFarm.Local;
 
             // get handle on the solution to retract
@@ -64,14 +64,14 @@ namespace Talnevan.SolutionInstallerClass
                     // Deletion is only attempted once no deployment remains; if the solution is
                     // still deployed it stays in the farm and false is returned.
                     mySolution.Delete();
-                    IsLocked = true;
+                    IsRemoved = true;
                 }
             }
             else
-                IsLocked = true;
+                IsRemoved = true;
 
             // return response to user
-            return IsLocked;
+            return IsRemoved;
         }
         /// <summary>
         /// Determines whether [is WSS installed].
