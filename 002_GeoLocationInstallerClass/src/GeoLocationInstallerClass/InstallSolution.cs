@@ -149,7 +149,7 @@ namespace GeoLocationInstallerClass
         {
             string appDataSpecialFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             // Keeps the trailing backslash so callers can append a file name directly.
-            return appDataSpecialFolder += "\\Talnevan.GeoLocation\\";
+            return appDataSpecialFolder + "\\Talnevan.GeoLocation\\";
         }
         
         /// <summary>

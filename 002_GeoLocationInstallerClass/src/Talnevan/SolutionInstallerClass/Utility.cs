@@ -35,7 +35,7 @@ namespace Talnevan.SolutionInstallerClass
         public static bool RemoveSolution(Guid pSolutionId, string pTimerJobBatchPath)
         {
             // Stays false only when the solution exists and is still deployed after retraction.
-            bool modelRemoved = false;
+            bool solutionRemoved = false;
             SPFarm farm = SPFarm.Local;
             SPSolution solution = farm.Solutions[pSolutionId];
 
@@ -66,16 +66,16 @@ namespace Talnevan.SolutionInstallerClass
                 if (!solution.Deployed)
                 {
                     solution.Delete();
-                    modelRemoved = true;
+                    solutionRemoved = true;
                 }
             }
             else
             {
                 // An absent solution counts as removed, so repeating the uninstall succeeds.
-                modelRemoved = true;
+                solutionRemoved = true;
             }
 
-            return modelRemoved;
+            return solutionRemoved;
         }
 
         /// <summary>
@@ -150,9 +150,7 @@ namespace Talnevan.SolutionInstallerClass
         /// <param name="pSolution">Solution name. </param>
         public static void CheckRetraction(SPSolution pSolution)
         {
-            SPSolutionOperationResult retractResult;
-            retractResult = pSolution.LastOperationResult;
-            if (retractResult != SPSolutionOperationResult.RetractionSucceeded)
+            if (pSolution.LastOperationResult != SPSolutionOperationResult.RetractionSucceeded)
             {
                 throw new Exception("Solution retraction error!");
             }
