@@ -26,7 +26,7 @@ namespace Talnevan.Blog.Search.Suggestion
         private SearchServiceApplication mSearchAppSelected;
         private Ranking mRanking;
 
-        private LanguageResourcePhraseList mLanguagePhaseList;
+        private LanguageResourcePhraseList mLanguagePhraseList;
         private Operation mOpreationToExec;
         private string mMsgError = string.Empty;
         private bool mError = false;
@@ -170,13 +170,13 @@ namespace Talnevan.Blog.Search.Suggestion
             mRanking = new Ranking(mSearchAppSelected);
             // The list is taken for the LCID of the current web's UI culture, so phrases differ
             // per language.
-            mLanguagePhaseList = mRanking.LanguageResources[Microsoft.SharePoint.SPContext.Current.Web.UICulture.LCID].QuerySuggestionsAlwaysSuggestList;
+            mLanguagePhraseList = mRanking.LanguageResources[Microsoft.SharePoint.SPContext.Current.Web.UICulture.LCID].QuerySuggestionsAlwaysSuggestList;
         }
 
         private void LoadGrid()
         {
             CreateLanguagePhraseList();
-            lSpGridSuggestion.DataSource = mLanguagePhaseList;
+            lSpGridSuggestion.DataSource = mLanguagePhraseList;
             lSpGridSuggestion.DataBind();
         }
         #endregion
@@ -294,7 +294,7 @@ namespace Talnevan.Blog.Search.Suggestion
 
             // The phrase is added with an empty second value, the same empty value delete uses to
             // build its key.
-            this.mLanguagePhaseList.AddPhrase(pOperation.ArgThree, string.Empty);
+            this.mLanguagePhraseList.AddPhrase(pOperation.ArgThree, string.Empty);
         }
 
         private void RunJobSearch(Operation pOperation)
@@ -324,7 +324,7 @@ namespace Talnevan.Blog.Search.Suggestion
 
                 // The key must match how the phrase was stored: the grid's first cell text and an
                 // empty second value.
-                LanguageResourcePhrase lLangResource = mLanguagePhaseList[new PhraseKey(lPhraseToDelete, string.Empty)];
+                LanguageResourcePhrase lLangResource = mLanguagePhraseList[new PhraseKey(lPhraseToDelete, string.Empty)];
                 lLangResource.Delete();
             }
         }
