@@ -93,8 +93,6 @@ namespace Talnevan.Blog.VirtualEarth.WSP
                 try
                 {
                     base.CreateChildControls();
-
-                    base.CreateChildControls();
                     // The user control is loaded from the layouts path; any load or cast failure
                     // falls to the catch below.
                     lMapaUC = (UI.UserControl.LocationsVirtualEarth)
