@@ -38,7 +38,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
             docApproval.Attributes.Add("onclick", "javascript:docApprovalChangeOptionsHandler();");
             docVersion.Attributes.Add("onclick", "javascript:docVersioningChangeOptionsHandler();");
             if (Request.QueryString["Type"] != null) {
-                if (SPBaseType.DocumentLibrary.Equals(ConfigUtility.GetTypeList(Request.QueryString["Type"].ToString()))) {
+                if (SPBaseType.DocumentLibrary.Equals(ConfigUtility.GetTypeList(Request.QueryString["Type"]))) {
                     //si que se ve el control
                     mIsDocLib = true;
                     mCheckOutSection.Visible = mIsDocLib;
@@ -53,7 +53,7 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
                 }
             }
             if (Request.Form["mhdItemSelected"] != null) {
-                mListSelected = ConfigUtility.DeserailazeList<ItemSelected>(Request.Form["mhdItemSelected"].ToString());
+                mListSelected = ConfigUtility.DeserailazeList<ItemSelected>(Request.Form["mhdItemSelected"]);
             }
         }
         #region Manejadores de eventos: eventos del control

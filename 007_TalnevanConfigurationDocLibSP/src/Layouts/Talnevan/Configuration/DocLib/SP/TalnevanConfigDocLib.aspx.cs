@@ -321,8 +321,8 @@ namespace Talnevan.Configuration.DocLib.SP.Layouts.Talnevan.Configuration.DocLib
         private SPWeb GetWebByGuid(String pValue)
         {
             // The site stays open for the returned web; the caller disposes the web and its Site.
-            SPSite lSite = new SPSite(new Guid(GetValuesSelectedNodeTreeView(pValue)[0].ToString()));
-            return lSite.AllWebs[new Guid(GetValuesSelectedNodeTreeView(pValue)[1].ToString())];
+            SPSite lSite = new SPSite(new Guid(GetValuesSelectedNodeTreeView(pValue)[0]));
+            return lSite.AllWebs[new Guid(GetValuesSelectedNodeTreeView(pValue)[1])];
         }
         private String[] GetValuesSelectedNodeTreeView(String pValue)
         {
