@@ -140,12 +140,12 @@ namespace Talnevan.Blog.CustomField
                 "</Eq>" +
             "</Where>";
 
-            SPQuery item = new SPQuery();
-            item.Query = query;
-            SPListItemCollection listItem = mListField.GetItems(item);
+            SPQuery spQuery = new SPQuery();
+            spQuery.Query = query;
+            SPListItemCollection listItems = mListField.GetItems(spQuery);
             // Any match counts, including the item being edited, so re-saving an unchanged value
             // in Edit mode still produces the warning.
-            if (listItem.Count > 0)
+            if (listItems.Count > 0)
             {
                 // The returned message is empty when no item matches, so the client sees an empty
                 // string as "no duplicate".
