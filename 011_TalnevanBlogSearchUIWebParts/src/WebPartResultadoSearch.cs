@@ -31,10 +31,10 @@ namespace Talnevan.Blog.Search.UI.WebParts
         private void CargarQueryStringBusqueda()
         {
             if (!string.IsNullOrEmpty(HttpContext.Current.Request["k"]))
-                this.mTxtBusqueda = HttpContext.Current.Request["k"].ToString();
+                this.mTxtBusqueda = HttpContext.Current.Request["k"];
 
             if (!string.IsNullOrEmpty(HttpContext.Current.Request["s"]))
-                this.mAmbito = HttpContext.Current.Request["s"].ToString();
+                this.mAmbito = HttpContext.Current.Request["s"];
         }
 
         protected override void CreateChildControls()
