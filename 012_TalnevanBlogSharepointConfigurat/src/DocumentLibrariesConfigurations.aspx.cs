@@ -53,9 +53,9 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         /// </summary>
         protected void lTreeViewSite_SelectedNodeChanged(object sender, EventArgs e)
         {
-            ListItem ltemData = null;
+            ListItem lItemData = null;
             string ldataId = string.Empty;
-            using (SPWeb lvviewWeb = this.GetWebByGuid(trvWebs.SelectedValue))
+            using (SPWeb lWeb = this.GetWebByGuid(trvWebs.SelectedValue))
             {
                 trvWebs.SelectedNode.Selected = true;
                 trvWebs.SelectedNodeStyle.BackColor = System.Drawing.Color.Cyan;
@@ -63,7 +63,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                 // different site and web prefix.
                 this.lstDocsLib.Items.Clear();
                 this.lstDocsToConfig.Items.Clear();
-                foreach (SPList item in lvviewWeb.Lists)
+                foreach (SPList item in lWeb.Lists)
                 {
                     if(item is SPDocumentLibrary)
                     {
@@ -71,8 +71,8 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                         {
                             ldataId = this.trvWebs.SelectedValue;
                             ldataId = ldataId + "|" + item.ID.ToString();
-                            ltemData = new ListItem(item.Title, ldataId);
-                            this.lstDocsLib.Items.Add(ltemData);
+                            lItemData = new ListItem(item.Title, ldataId);
+                            this.lstDocsLib.Items.Add(lItemData);
                         }
                     }
                 }
@@ -84,18 +84,18 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         {
             // Items are copied first and removed afterwards, because removing while walking the
             // selected indices would shift them.
-            int[] lvviews = this.lstDocsLib.GetSelectedIndices();
+            int[] lSelectedIndices = this.lstDocsLib.GetSelectedIndices();
             List<ListItem> DocsConfigurated = new List<ListItem>();
             string lsettingDisplayData = string.Empty;
             string lsettingItemData = string.Empty;
-            int lintvviews = 0;
+            int lIndex = 0;
             ListItem lItemLoaded = null;
 
-            for (int i = 0; i < lvviews.Length; i++)
+            for (int i = 0; i < lSelectedIndices.Length; i++)
             {
-                lintvviews = Convert.ToInt32(lvviews[i].ToString());
-                lsettingDisplayData = this.lstDocsLib.Items[lintvviews].Text;
-                lsettingItemData = this.lstDocsLib.Items[lintvviews].Value;
+                lIndex = lSelectedIndices[i];
+                lsettingDisplayData = this.lstDocsLib.Items[lIndex].Text;
+                lsettingItemData = this.lstDocsLib.Items[lIndex].Value;
                 lItemLoaded = new ListItem(lsettingDisplayData, lsettingItemData);
                 this.lstDocsToConfig.Items.Add(lItemLoaded);
                 DocsConfigurated.Add(lItemLoaded);
@@ -108,18 +108,18 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
 
         protected void btnDeleteDoc_Click(object sender, EventArgs e)
         {
-            int[] lvviews = this.lstDocsToConfig.GetSelectedIndices();
+            int[] lSelectedIndices = this.lstDocsToConfig.GetSelectedIndices();
             List<ListItem> DocsConfigurated = new List<ListItem>();
             string lsettingDisplayData = string.Empty;
             string lsettingItemData = string.Empty;
-            int lintvviews = 0;
+            int lIndex = 0;
             ListItem lItemLoaded = null;
 
-            for (int i = 0; i < lvviews.Length; i++)
+            for (int i = 0; i < lSelectedIndices.Length; i++)
             {
-                lintvviews = Convert.ToInt32(lvviews[i].ToString());
-                lsettingDisplayData = this.lstDocsToConfig.Items[lintvviews].Text;
-                lsettingItemData = this.lstDocsToConfig.Items[lintvviews].Value;
+                lIndex = lSelectedIndices[i];
+                lsettingDisplayData = this.lstDocsToConfig.Items[lIndex].Text;
+                lsettingItemData = this.lstDocsToConfig.Items[lIndex].Value;
                 lItemLoaded = new ListItem(lsettingDisplayData, lsettingItemData);
                 this.lstDocsLib.Items.Add(lItemLoaded);
                 DocsConfigurated.Add(lItemLoaded);
@@ -131,11 +131,11 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         {
             // Only selected items in the target box are saved; unselected ones in that box are not
             // changed.
-            int[] lvviews = this.lstDocsToConfig.GetSelectedIndices();
+            int[] lSelectedIndices = this.lstDocsToConfig.GetSelectedIndices();
             
-            for (int i = 0; i < lvviews.Length; i++)
+            for (int i = 0; i < lSelectedIndices.Length; i++)
             {
-                string docIdToConfig = this.lstDocsToConfig.Items[lvviews[i]].Value;
+                string docIdToConfig = this.lstDocsToConfig.Items[lSelectedIndices[i]].Value;
                 try
                 {
                     //First Reset all the settings
@@ -158,11 +158,11 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         protected void lstDocsToConfig_SelectedIndexChanged(object sender, EventArgs e)
         {
             string lItemSelected = string.Empty;
-            int[] lvviews = this.lstDocsToConfig.GetSelectedIndices();
+            int[] lSelectedIndices = this.lstDocsToConfig.GetSelectedIndices();
             // Controls are reset before loading so values from a previous selection do not remain;
             // with zero or several selected the form keeps the defaults.
             this.ResetControls();
-            if (lvviews.Length == 1)
+            if (lSelectedIndices.Length == 1)
             {
                 this.LoadConfiguratioinDocLibrary(this.lstDocsToConfig.SelectedValue);
             }
@@ -194,10 +194,9 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
             using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
-                string lguidData = pItemSelected;
                 // The value is "siteId|webId|listId", so index 2 is the library; a value without a
                 // second bar throws here.
-                string lGuidDocLib = lguidData.Split(new char[] { '|' })[2].ToString();
+                string lGuidDocLib = pItemSelected.Split(new char[] { '|' })[2];
                 docLib = (SPDocumentLibrary)lWebDoclib.Lists[new Guid(lGuidDocLib)];
                 docLib.EnableModeration = false;
                 docLib.EnableMinorVersions = false;
@@ -215,8 +214,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
             using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
-                string lguidData = pItemSelected;
-                string lGuidDocLib = lguidData.Split(new char[] { '|' })[2].ToString();
+                string lGuidDocLib = pItemSelected.Split(new char[] { '|' })[2];
                 docLib = (SPDocumentLibrary)lWebDoclib.Lists[new Guid(lGuidDocLib)];
 
                 if (this.docApproval.SelectedIndex == 0)
@@ -240,16 +238,16 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                     {
                         // An empty or non-numeric box throws, which the caller turns into the
                         // error label text.
-                        int _memvalueMaxVs = 0;
+                        int lMajorVersionLimit = 0;
                         try 
                         {
-                            _memvalueMaxVs = Convert.ToInt32(this.txtNumberMajorVs.Text);
+                            lMajorVersionLimit = Convert.ToInt32(this.txtNumberMajorVs.Text);
                         }
                         catch (Exception ex) 
                         {
                             throw new Exception("You must enter a numbre", ex);
                         }
-                        docLib.MajorVersionLimit = _memvalueMaxVs;
+                        docLib.MajorVersionLimit = lMajorVersionLimit;
                     }
                     else
                     {
@@ -265,17 +263,17 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                     docLib.EnableMinorVersions = true;
                     if(this.chkMajorVersion.Checked)
                     {
-                        int _memvalueMaxVs = 0;
+                        int lMajorVersionLimit = 0;
                         try 
                         {
-                            _memvalueMaxVs = Convert.ToInt32(this.txtNumberMajorVs.Text);
+                            lMajorVersionLimit = Convert.ToInt32(this.txtNumberMajorVs.Text);
                         }
                         catch (Exception ex) 
                         {
                             string msversioningError = GetGlobalResourceObject("Talnevan.Blog.Configuration", "DocLibConfiguration_MajorLimitError").ToString();
                             throw new Exception(msversioningError, ex);
                         }
-                        docLib.MajorVersionLimit = _memvalueMaxVs;
+                        docLib.MajorVersionLimit = lMajorVersionLimit;
                     }
                     else
                     {
@@ -283,17 +281,17 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
                     }
                     if(this.chkDraftVersion.Checked)
                     {
-                        int _memvalueMaxMVs = 0;
+                        int lMajorWithMinorVersionsLimit = 0;
                         try
                         {
-                            _memvalueMaxMVs = Convert.ToInt32(this.txtNumberDraftVs.Text);
+                            lMajorWithMinorVersionsLimit = Convert.ToInt32(this.txtNumberDraftVs.Text);
                         }
                         catch (Exception ex)
                         {
                             string msversioningError = GetGlobalResourceObject("Talnevan.Blog.Configuration", "DocLibConfiguration_MajorMinorLimit").ToString();
                             throw new Exception(msversioningError, ex);
                         }
-                        docLib.MajorWithMinorVersionsLimit = _memvalueMaxMVs;
+                        docLib.MajorWithMinorVersionsLimit = lMajorWithMinorVersionsLimit;
                     }
                     else
                     {
@@ -355,8 +353,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
             using (SPSite lSiteDoclib = lWebDoclib.Site)
             {
                 SPDocumentLibrary docLib = null;
-                string lguidData = pItemSelected;
-                string lGuidDocLib = lguidData.Split(new char[] { '|' })[2].ToString();
+                string lGuidDocLib = pItemSelected.Split(new char[] { '|' })[2];
                 docLib = (SPDocumentLibrary)lWebDoclib.Lists[new Guid(lGuidDocLib)];
 
                 if (docLib.EnableModeration)
@@ -455,8 +452,7 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
 
         private SPListCollection GetDocumentLibrariesForWeb(SPWeb pWeb)
         {
-            SPListCollection returnValue = null;
-            return returnValue;
+            return null;
         }
 
         /// <summary>
@@ -465,18 +461,15 @@ namespace Talnevan.Blog.Sharepoint.Configuration.DocLibConfigurations
         /// </summary>
         private SPWeb GetWebByGuid(string pValue)
         {
-            string _mVguidData = pValue;
-            string[] _mGudWeb;
-            _mGudWeb = _mVguidData.Split(new char[] { '|' });
+            string[] lGuids = pValue.Split(new char[] { '|' });
             // Callers dispose the returned SPWeb and then its Site, the SPSite opened here.
-            SPSite lspite = new SPSite(new Guid(_mGudWeb[0].ToString()));
-            return lspite.AllWebs[new Guid(_mGudWeb[1].ToString())];
+            SPSite lSite = new SPSite(new Guid(lGuids[0]));
+            return lSite.AllWebs[new Guid(lGuids[1])];
         }
 
         private TreeNode LoadDocumentLibraries(SPWeb pWeb, TreeNode pTreeElement)
         {
-            TreeNode returnValue = null;
-            return returnValue;
+            return null;
         }
 
         private TreeNode CreateTreeNode(SPWeb lWeb)
