@@ -14,7 +14,7 @@ namespace Talnevan.Tests
             using (new FarmFile(string.Empty))
             {
                 Assert.Null(Fachada.GetPuntosMapa("Vacia"));
-                Assert.Null(Fachada.GetHPuntoMapaPorId("9", "Puntos"));
+                Assert.Null(Fachada.GetPuntoMapaPorId("9", "Puntos"));
             }
         }
 

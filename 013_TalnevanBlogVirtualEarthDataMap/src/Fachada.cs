@@ -88,7 +88,7 @@ namespace Talnevan.Blog.VirtualEarth.DataMap
         /// <summary>
         /// Returns the single item whose ID matches, or null when none does.
         /// </summary>
-        public static ElementoMapa GetHPuntoMapaPorId(string pIdPuntoMapa, string pNombreLista)
+        public static ElementoMapa GetPuntoMapaPorId(string pIdPuntoMapa, string pNombreLista)
         {
             ElementoMapa lResult = null;
 

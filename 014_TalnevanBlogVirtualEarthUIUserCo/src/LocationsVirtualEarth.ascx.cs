@@ -72,7 +72,7 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
                 var lIdMapa = Convert.ToInt32(ddlPuntos.SelectedItem.Value);
                 // The id goes back out as a string because it is looked up inside the list named
                 // by NombreLista.
-                var lElemento = Fachada.GetHPuntoMapaPorId(lIdMapa.ToString(), mNombreLista);
+                var lElemento = Fachada.GetPuntoMapaPorId(lIdMapa.ToString(), mNombreLista);
 
                 // A point deleted since the list was filled is not found: it gets no map script.
                 if (lElemento != null)
