@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Web;
 using System.Web.UI.WebControls;
 using Talnevan.Blog.VirtualEarth.DataMap;
@@ -136,14 +135,13 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
             // literal braces of the JavaScript function body would be read as format items.
             var lCadenaParaScript = mScriptMapa;
 
-            var infoProvider = new CultureInfo("en-US");
             // When pElemento is null, the template goes back with its placeholders still in it.
             if (pElemento != null)
             {
                 // The coordinates are the list's text. JavaScript-encoded inside quoted literals
                 // they can't end the script, and parseFloat turns them into numbers.
-                lCadenaParaScript = lCadenaParaScript.Replace("{0}", HttpUtility.JavaScriptStringEncode(pElemento.Latitud.ToString(infoProvider)));
-                lCadenaParaScript = lCadenaParaScript.Replace("{1}", HttpUtility.JavaScriptStringEncode(pElemento.Longitud.ToString(infoProvider)));
+                lCadenaParaScript = lCadenaParaScript.Replace("{0}", HttpUtility.JavaScriptStringEncode(pElemento.Latitud));
+                lCadenaParaScript = lCadenaParaScript.Replace("{1}", HttpUtility.JavaScriptStringEncode(pElemento.Longitud));
                 // This is the fixed zoom level passed to GetMap for every point.
                 lCadenaParaScript = lCadenaParaScript.Replace("{2}", "5");
                 // The name is HTML-encoded because the pin shows it as markup. The result is then
@@ -154,7 +152,7 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
                 // This text keeps its own <b> and <br/> tags, so it gets only JavaScript encoding.
                 // Each field was already HTML-encoded while the text was being built.
                 lCadenaParaScript = lCadenaParaScript.Replace("{4}",
-                    HttpUtility.JavaScriptStringEncode(ArmarTextoDescripcionHospitales(pElemento)));
+                    HttpUtility.JavaScriptStringEncode(ArmarTextoDescripcionPunto(pElemento)));
             }
 
             return lCadenaParaScript;
@@ -165,7 +163,7 @@ namespace Talnevan.Blog.VirtualEarth.UI.UserControl
         /// </summary>
         /// <param name="pElemento">Datos del punto que  se tomarán para armar el mensaje.</param>
         /// <returns>Texto que se mostrará en el marco.</returns>
-        private string ArmarTextoDescripcionHospitales(ElementoMapa pElemento)
+        private string ArmarTextoDescripcionPunto(ElementoMapa pElemento)
         {
             // Empty fields are left out of the text. If both are empty, the result is an empty
             // string.
