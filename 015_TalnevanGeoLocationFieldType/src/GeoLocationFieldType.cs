@@ -102,7 +102,7 @@ namespace Talnevan.GeoLocation.FieldType
     
     
 
-    #region Schtuff
+    #region Scripts
 
     /// <summary>
     /// Placeholder GOOGLE_API_KEY is replaced with the field's MapKey before the tag is emitted.
@@ -210,7 +210,7 @@ Talnevan.GeoLocation.f.Inicializar();
 
     }
 
-    #endregion Schtuff
+    #endregion Scripts
 
     private void CrearPanelDeControl()
     {
@@ -563,8 +563,7 @@ Talnevan.GeoLocation.f.Inicializar();
     /// </summary>
     private void CrearImagenesDeMarcadores()
     {
-      var lista = SharepointUtility.ObtenerImagenes("testimg");
-      this.mMarkersImgUrls = lista;
+      this.mMarkersImgUrls = SharepointUtility.ObtenerImagenes("testimg");
       
       
       this.mMarkersImgUrls.Insert(0, "http://maps.gstatic.com/intl/es_ALL/mapfiles/marker.png");
@@ -727,13 +726,13 @@ Talnevan.GeoLocation.f.Inicializar();
         // not set here.
         if (value != null && !String.IsNullOrEmpty(value.ToString()))
         {
-          GeoLocationData fieldDate = this.GetFieldValue(value.ToString());
-          this.hdnLatitud.Value = fieldDate.Latitud;
-          this.txtLatitud.Text = fieldDate.Latitud.Replace(".", Idioma.GetDecimalSeparator());
-          this.hdnLongitud.Value = fieldDate.Longitud;
-          this.txtLongitud.Text = fieldDate.Longitud.Replace(".", Idioma.GetDecimalSeparator());
-          this.hdnZoom.Value = fieldDate.Zoom;
-          this.hdnIconUrl.Value = fieldDate.ImageMarkerUrl;
+          GeoLocationData fieldData = this.GetFieldValue(value.ToString());
+          this.hdnLatitud.Value = fieldData.Latitud;
+          this.txtLatitud.Text = fieldData.Latitud.Replace(".", Idioma.GetDecimalSeparator());
+          this.hdnLongitud.Value = fieldData.Longitud;
+          this.txtLongitud.Text = fieldData.Longitud.Replace(".", Idioma.GetDecimalSeparator());
+          this.hdnZoom.Value = fieldData.Zoom;
+          this.hdnIconUrl.Value = fieldData.ImageMarkerUrl;
         }
       }
     }
