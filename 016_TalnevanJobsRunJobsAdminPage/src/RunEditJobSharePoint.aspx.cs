@@ -177,9 +177,8 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
         /// <param name="pSchedule">Schedule Object</param>
         private void SetScheduleOfJob(SPSchedule pSchedule)
         {
-            // The more specific types are tested before SPDailySchedule, because the weekly and
-            // monthly cases cast to SPDailySchedule for BeginHour; testing daily first would catch
-            // them.
+            // The weekly and monthly types are tested before SPDailySchedule; testing daily first
+            // would catch them.
             if (pSchedule is SPMinuteSchedule)
             {
                 this.lblTitlSchedule.Text = "Minutes";
@@ -196,13 +195,13 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
             {
                 this.lblTitlSchedule.Text = "Weekly";
                 this.lblSchedule.Text = "<b>Begin Day:</b> " + ((SPWeeklySchedule)pSchedule).BeginDayOfWeek.ToString() + "<br/>";
-                this.lblSchedule.Text += "<b>Begin Hour:</b> " + ((SPDailySchedule)(SPWeeklySchedule)pSchedule).BeginHour.ToString();
+                this.lblSchedule.Text += "<b>Begin Hour:</b> " + ((SPWeeklySchedule)pSchedule).BeginHour.ToString();
             }
             else if (pSchedule is SPMonthlySchedule)
             {
                 this.lblTitlSchedule.Text = "Monthly";
                 this.lblSchedule.Text = "<b>Begin Day</b> :" + ((SPMonthlySchedule)pSchedule).BeginDay.ToString() + "<br/>";
-                this.lblSchedule.Text += "<b>Begin Hour:</b> " + ((SPDailySchedule)(SPMonthlySchedule)pSchedule).BeginHour.ToString();
+                this.lblSchedule.Text += "<b>Begin Hour:</b> " + ((SPMonthlySchedule)pSchedule).BeginHour.ToString();
             }
             else if (pSchedule is SPDailySchedule)
             {
@@ -231,20 +230,19 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
             {
                 if (this.rdMinutes.Checked)
                 {
-                    int second = 0;
+                    int interval = 0;
                     if (this.txtMinutesScheduleInterval.Text != string.Empty)
                     {
-                        second = Convert.ToInt32(this.txtMinutesScheduleInterval.Text);
-                        // The number entered is used as the minute Interval, not as a second, even
-                        // though the variable is named second; only 1 to 59 is accepted.
-                        if (second > 0 && second <= 59)
+                        interval = Convert.ToInt32(this.txtMinutesScheduleInterval.Text);
+                        // The number entered is the minute Interval; only 1 to 59 is accepted.
+                        if (interval > 0 && interval <= 59)
                         {
                             SPMinuteSchedule minuteSchedule = new SPMinuteSchedule();
                             // Fixed run window of seconds 1 to 2 in each interval; the user picks
                             // only the interval.
                             minuteSchedule.BeginSecond = 1;
                             minuteSchedule.EndSecond = minuteSchedule.BeginSecond + 1;
-                            minuteSchedule.Interval = second;
+                            minuteSchedule.Interval = interval;
                             schedule = minuteSchedule;                            
                         }
                         else

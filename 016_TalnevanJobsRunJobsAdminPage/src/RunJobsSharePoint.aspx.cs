@@ -70,12 +70,11 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
         /// <returns> url with id of job</returns>
         public string GetUrlJob(string pPath)
         {
-            string vPathFolder = pPath;
             // Splits on every '=', so the value returned is the text between the first and second
             // '='; with no '=' in the path, index 1 throws IndexOutOfRangeException.
-            string[] vText = vPathFolder.Split(new char[] { '=' });
+            string[] vText = pPath.Split(new char[] { '=' });
 
-            return vText[1].ToString();
+            return vText[1];
         }
 
         /// <summary>
@@ -92,7 +91,7 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
                     string view = base.Request.QueryString["View"];
                     if (string.IsNullOrEmpty(view))
                     {
-                        m_currentView = new JobSelectionMode?(JobSelectionMode.All);
+                        m_currentView = JobSelectionMode.All;
                     }
                     else
                     {
