@@ -240,7 +240,7 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
                 {
                     ddlShared.Items.Add(new ListItem(ssp, ssp));
                 }
-                mNameSharedService = lLstProviders[0].ToString();
+                mNameSharedService = lLstProviders[0];
             }
             else
             {

@@ -44,7 +44,6 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
         #region "Events"
         protected void Page_Load(object sender, EventArgs e)
         {
-            String path = SPUtility.GetGenericSetupPath(@"\TEMPLATE\ADMIN\Talnevan\ManagedPropertiesManager\");
             // Handlers are attached on every request because the control is rebuilt on each
             // postback; the result of RunImportation is reported only through these events or an
             // exception.

@@ -117,11 +117,11 @@ namespace Talnevan.Search.Managed.Metadata.AdminPage
         }
         void BindDataGrid()
         {
-            DataSet pDt = new DataSet();
+            DataSet lDt = new DataSet();
             // The DataSet gets its tables from the exported XML. DocPropertiesToExport reads
             // Tables[0] from it.
-            pDt.ReadXml(new XmlNodeReader(lDocProperties));
-            mSpGridProperties.DataSource = pDt;
+            lDt.ReadXml(new XmlNodeReader(lDocProperties));
+            mSpGridProperties.DataSource = lDt;
             mSpGridProperties.DataBind();
         }
 
