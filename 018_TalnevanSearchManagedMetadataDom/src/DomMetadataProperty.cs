@@ -152,10 +152,10 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
 
             // Each attribute read assumes the attribute is present; a missing one throws
             // NullReferenceException. MayBeDeleted is read but not applied.
-            string strType = pNodeProperty.Attributes["Type"].Value.ToString();                 //Get the Managed Property type
-            string strPropertyName = pNodeProperty.Attributes["PropertyName"].Value.ToString(); //Get the property name
-            string strUseInScope = pNodeProperty.Attributes["UseInScope"].Value.ToString();
-            string strMayBeDeleted = pNodeProperty.Attributes["MayBeDeleted"].Value.ToString(); //If can be deleted
+            string strType = pNodeProperty.Attributes["Type"].Value;                 //Get the Managed Property type
+            string strPropertyName = pNodeProperty.Attributes["PropertyName"].Value; //Get the property name
+            string strUseInScope = pNodeProperty.Attributes["UseInScope"].Value;
+            string strMayBeDeleted = pNodeProperty.Attributes["MayBeDeleted"].Value; //If can be deleted
             XmlNodeList lstXmlNodeMappings = pNodeProperty.SelectNodes("PropertiesMappings/Mapping");
 
 
@@ -178,7 +178,7 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
 
         private bool ExisteManagedProperty(XmlNode pManagedProperty) {
             bool result = false;
-            string strPropertyName = pManagedProperty.Attributes["PropertyName"].Value.ToString();
+            string strPropertyName = pManagedProperty.Attributes["PropertyName"].Value;
 
             ManagedProperty managedProperty = GetMangedProperty(strPropertyName);
             if (managedProperty != null) result = true;
@@ -208,29 +208,29 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
         /// unknown name is logged and sets mHasError before the exception.
         /// </summary>
         private ManagedDataType GetTypeManagedProperty(string pNameType) {
-            ManagedDataType managedProperty;
+            ManagedDataType managedDataType;
 
             if (pNameType.Equals("Binary")) {
-                managedProperty = ManagedDataType.Binary;
+                managedDataType = ManagedDataType.Binary;
             } else if (pNameType.Equals("DateTime")) {
-                managedProperty = ManagedDataType.DateTime;
+                managedDataType = ManagedDataType.DateTime;
             } else if (pNameType.Equals("Decimal")) {
-                managedProperty = ManagedDataType.Decimal;
+                managedDataType = ManagedDataType.Decimal;
             } else if (pNameType.Equals("Text")) {
-                managedProperty = ManagedDataType.Text;
+                managedDataType = ManagedDataType.Text;
             } else if (pNameType.Equals("Integer")) {
-                managedProperty = ManagedDataType.Integer;
+                managedDataType = ManagedDataType.Integer;
             } else if (pNameType.Equals("Unsupported")) {
-                managedProperty = ManagedDataType.Unsupported;
+                managedDataType = ManagedDataType.Unsupported;
             } else if (pNameType.Equals("YesNo")) {
-                managedProperty = ManagedDataType.YesNo;
+                managedDataType = ManagedDataType.YesNo;
             } else {
                 mHasError = true;
                 LogErrorInXml(false,false,true, "Type Not Exist","The type loaded for the Property not exist");
                 throw new Exception("The value for the attribute Type is not supported");
             }
 
-            return managedProperty;
+            return managedDataType;
         }
 
         private CrawledProperty GetMappingCrawledByName(string pNameCrawledProperty) {
@@ -253,13 +253,12 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
 
         private MappingCollection GetAllMappingsProperties(XmlNodeList pNodeMappings, int pPid) {
             //Manage selected all mappings
-            MappingCollection retCollection;
-            retCollection = retCollection = new MappingCollection();
+            MappingCollection retCollection = new MappingCollection();
 
             Mapping mpResult = null;
 
             foreach (XmlNode itemMapping in pNodeMappings) {
-                CrawledProperty resultMapping = GetMappingCrawledByName(itemMapping.InnerText.ToString());
+                CrawledProperty resultMapping = GetMappingCrawledByName(itemMapping.InnerText);
                 if (resultMapping != null) {
                     mpResult = new Mapping(resultMapping.Propset, resultMapping.Name, resultMapping.VariantType, pPid);
                     retCollection.Add(mpResult);
@@ -379,14 +378,14 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
                     if (!ExisteManagedProperty(item)) {
                         // Remembered so the catch block can name the property that was being
                         // created when the exception happened.
-                        errorProperty = item.Attributes["PropertyName"].Value.ToString();
+                        errorProperty = item.Attributes["PropertyName"].Value;
                         mtProperty = CreateManagedPropertyFromXmlNode(item);
                         // Each property is committed as soon as it is created, so a later
                         // exception leaves earlier ones in place.
                         mtProperty.Update();
                     } else {
                         mHasError = true;
-                        LogErrorInXml(true, false, false, item.Attributes["PropertyName"].Value.ToString(), "The property exists in the SSP");
+                        LogErrorInXml(true, false, false, item.Attributes["PropertyName"].Value, "The property exists in the SSP");
                     }
                 }
 
@@ -420,7 +419,7 @@ namespace Talnevan.Search.Managed.Metadata.Dom {
             try {
                 foreach (XmlNode item in lstXmlNodesMetadataProp) {                    
                     //Test if exist managed property
-                    mtProperty = GetMangedProperty(item.Attributes["PropertyName"].Value.ToString());
+                    mtProperty = GetMangedProperty(item.Attributes["PropertyName"].Value);
                     if (mtProperty != null) {
 
                         //Clean the mappings
