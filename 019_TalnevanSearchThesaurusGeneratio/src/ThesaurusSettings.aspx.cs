@@ -209,21 +209,21 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
 
         private TalnevanThesaurus SidThesaurusInCache()
         {
-            TalnevanThesaurus mSidThesaurus = null;
+            TalnevanThesaurus lSidThesaurus = null;
             object syncRoot = new object();
             lock (syncRoot)
             {
-                mSidThesaurus = (TalnevanThesaurus)Cache["mSidThesaurus" + User.Identity.Name];
+                lSidThesaurus = (TalnevanThesaurus)Cache["mSidThesaurus" + User.Identity.Name];
             }
-            return mSidThesaurus;
+            return lSidThesaurus;
         }
 
-        private void SaveSidThesaurusInCache(TalnevanThesaurus mSidThesaurus)
+        private void SaveSidThesaurusInCache(TalnevanThesaurus pSidThesaurus)
         {
             object syncRoot = new object();
             lock (syncRoot)
             {
-                Cache["mSidThesaurus" + User.Identity.Name] = mSidThesaurus;
+                Cache["mSidThesaurus" + User.Identity.Name] = pSidThesaurus;
             }
         }
         #region InitializeMethods
@@ -351,8 +351,7 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
         /// </summary>
         private tsFile GetFileByLanguageLic(uint pLic)
         {
-            tsFile file;
-            file = null;
+            tsFile file = null;
             // Exists followed by Find walks the list twice. The result is null when no file has
             // this LCID.
             if (mFilesTs.Exists(ts => ts.IdLanguage.Equals(pLic)))
@@ -824,17 +823,17 @@ namespace Talnevan.Search.Thesaurus.Generation.AdminPage
                 if (!(lstReplacement.SelectedIndex < 0))
                 {
                    string sNewSubstitution = txtNewSubstitution.Text;
-                   ReplacementTs mNewPattern = mSidThesaurus.GetReplacementByName(lstReplacement.SelectedValue);
+                   ReplacementTs mNewSubstitution = mSidThesaurus.GetReplacementByName(lstReplacement.SelectedValue);
                    try
                    {
-                       mNewPattern.AddSubstitutionWord(txtNewSubstitution.Text);
+                       mNewSubstitution.AddSubstitutionWord(txtNewSubstitution.Text);
                        lstSubstitution.Items.Add(new ListItem(sNewSubstitution, txtNewSubstitution.Text));
 
                        lblError.Text = string.Empty;
                        txtNewSubstitution.Text = string.Empty;
 
                        txtNewSubstitution.Focus();
-                       LoadRepPatternAndSubstitution(mNewPattern);
+                       LoadRepPatternAndSubstitution(mNewSubstitution);
                    }
                    catch (ExceptioinReplacementTs ex)
                    {
