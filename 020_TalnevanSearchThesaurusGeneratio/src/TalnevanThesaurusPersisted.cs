@@ -123,9 +123,9 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
         public tsFile DeserializeTsFile(string pStrTsFile)
         {
             tsFile tsFileSerialize = null;
-            StringReader strXXXReader = new StringReader(pStrTsFile);
+            StringReader strReader = new StringReader(pStrTsFile);
             XmlSerializer xmlSer = new XmlSerializer(typeof(tsFile));
-            tsFileSerialize = (tsFile)xmlSer.Deserialize(strXXXReader);
+            tsFileSerialize = (tsFile)xmlSer.Deserialize(strReader);
             return tsFileSerialize;
         }
         
@@ -177,12 +177,12 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
             // Input must be XML produced by SerializeList; anything else makes Deserialize throw
             // InvalidOperationException.
             List<SynonymTs> lSynonyms = null;
-            StringReader strXXXReader = new StringReader(pStrSynonyms);
+            StringReader strReader = new StringReader(pStrSynonyms);
             Type[] extraTypes = new Type[2];
             extraTypes[0] = typeof(string);
             extraTypes[1] = typeof(List<string>);
             XmlSerializer xmlSer = new XmlSerializer(typeof(List<SynonymTs>), extraTypes);
-            lSynonyms = (List<SynonymTs>)xmlSer.Deserialize(strXXXReader);
+            lSynonyms = (List<SynonymTs>)xmlSer.Deserialize(strReader);
 
             return lSynonyms;
         }
@@ -194,12 +194,12 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
         {
             // Input must be the output of the List<ReplacementTs> overload of SerializeList.
             List<ReplacementTs> lReplacements = null;
-            StringReader strXXXReader = new StringReader(pStrReplacements);
+            StringReader strReader = new StringReader(pStrReplacements);
             Type[] extraTypes = new Type[2];
             extraTypes[0] = typeof(string);
             extraTypes[1] = typeof(List<string>);
             XmlSerializer xmlSer = new XmlSerializer(typeof(List<ReplacementTs>), extraTypes);
-            lReplacements = (List<ReplacementTs>)xmlSer.Deserialize(strXXXReader);
+            lReplacements = (List<ReplacementTs>)xmlSer.Deserialize(strReader);
 
             return lReplacements;
         }

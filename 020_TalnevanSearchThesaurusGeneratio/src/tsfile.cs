@@ -89,10 +89,10 @@ namespace Talnevan.Search.Thesaurus.Generation.Dom
                     {
                         ts.IdLanguage = Convert.ToUInt32(node.Attributes["lic"].Value);
                     }                    
-                    ts.Language = node.Attributes["language"].Value.ToString();
+                    ts.Language = node.Attributes["language"].Value;
                     // The "file" attribute holds the name without extension, so ".xml" is added
                     // here, e.g. "tsenu" becomes "tsenu.xml".
-                    ts.File = node.Attributes["file"].Value.ToString() + ".xml";                    
+                    ts.File = node.Attributes["file"].Value + ".xml";                    
 
                     ltsFiles.Add(ts);
                 }
