@@ -28,10 +28,10 @@ namespace Talnevan.Search.Utility
 
             var lSharedResourceProviders = lSharedResourceProviderCollection as System.Collections.IEnumerable;
 
-            foreach (var lSharedResourceCollection in lSharedResourceProviders)
-                lListadoSSPFams.Add(lSharedResourceCollection.GetType()
-                                                             .GetProperty("Name")
-                                                             .GetValue(lSharedResourceCollection, null).ToString());
+            foreach (var lSharedResourceProvider in lSharedResourceProviders)
+                lListadoSSPFams.Add(lSharedResourceProvider.GetType()
+                                                           .GetProperty("Name")
+                                                           .GetValue(lSharedResourceProvider, null).ToString());
 
             return lListadoSSPFams;
         }
@@ -93,15 +93,14 @@ namespace Talnevan.Search.Utility
         {
             // Returns the same instance it was given, reloaded in place, so the caller's document
             // is changed too.
-            XmlDocument result = pXmlDocument;
             var lXml = pXmlDocument.OuterXml;
             // Only removes these exact markers with CRLF line endings, exposing the block inside
             // as live XML.
             lXml = lXml.Replace("<!--  Commented out" + "\r\n\r\n", string.Empty);
             lXml = lXml.Replace("\r\n" + "-->", string.Empty);
             lXml = lXml.Replace("xmlns=\"x-schema:tsSchema.xml\"", string.Empty);
-            result.LoadXml(lXml);
-            return result;
+            pXmlDocument.LoadXml(lXml);
+            return pXmlDocument;
         }
     }
 
