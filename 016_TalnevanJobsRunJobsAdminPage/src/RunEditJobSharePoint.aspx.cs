@@ -52,10 +52,9 @@ namespace Talnevan.Jobs.RunJobs.AdminPage
                 // below edits and updates the same instance.
                 if (mJobDefinition == null)
                 {
-                    SPFarm local = SPFarm.Local;
                     // The id can name any farm object; the "as" cast gives null when it is not a
                     // job definition, and that case redirects to the list.
-                    mJobDefinition = local.GetObject(lIdJob) as SPJobDefinition;
+                    mJobDefinition = SPFarm.Local.GetObject(lIdJob) as SPJobDefinition;
                     if (mJobDefinition == null)
                     {
                         SPUtility.Redirect("RunJobsSharePoint.aspx", SPRedirectFlags.CheckUrl, this.Context);
